@@ -1,0 +1,75 @@
+namespace App.CryptoboxService {
+    using System;
+    class BackgroundTask : IExtendedTaskState, ITaskState
+    {
+        private System.Threading.Tasks.Task task;
+        private System.Threading.CancellationTokenSource tokenSource;
+        internal BackgroundTask(Action action)
+            : base()
+        {
+            tokenSource = new System.Threading.CancellationTokenSource();
+            // The token only stops the action if it has not started yet; a running action is not
+            // interrupted by it.
+            task = System.Threading.Tasks.Task.Factory.StartNew(action, tokenSource.Token);
+        }
+        public void Finish()
+        {
+            ReleaseResources(true);
+            GC.SuppressFinalize(this);
+        }
+        /// <summary>
+        /// Passing false still calls esw but keeps the token source and task alive.
+        /// </summary>
+        protected virtual void ReleaseResources(bool what)
+        {
+            if (tokenSource != null)
+            {
+                BackgroundTask rm = this;
+                SingletonHolder157.esw(rm);
+                if (what != false)
+                {
+                    tokenSource.Dispose();
+                    // Clearing these makes a second release a no-op, but later use of TaskId,
+                    // Status2, Reset or Complete throws NullReferenceException.
+                    tokenSource = null;
+                    task = null;
+                }
+            }
+        }
+        public uint TaskId
+        {
+            get
+            {
+                return (uint)task.Id;
+            }
+        }
+        public Exception Error2
+        {
+            get
+            {
+                return null;
+            }
+        }
+        public System.Threading.Tasks.TaskStatus Status2
+        {
+            get
+            {
+                return task.Status;
+            }
+        }
+        public void Reset()
+        {
+            tokenSource.Cancel();
+        }
+        public void Release()
+        {
+            ReleaseResources(true);
+        }
+        public void Complete()
+        {
+            // Blocks until the action ends and rethrows its exception unwrapped rather than as
+            // AggregateException.
+            task.GetAwaiter().GetResult();
+        }
+    }
+}

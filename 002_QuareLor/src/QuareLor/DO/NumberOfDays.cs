@@ -1,0 +1,74 @@
+using System;
+using System.Runtime.Serialization;
+using App.CryptoboxService;
+
+namespace QuareLor.DO
+{
+    [DataContract]
+    class NumberOfDays: DOIntBase, INumberOfDays
+    {
+        /// <summary>
+        /// Default constructor takes its object type from ResourceData; subclasses pass their own
+        /// type through the protected constructor.
+        /// </summary>
+        internal NumberOfDays(): base((DOType) ResourceData.GetInt(13)) { }
+        protected internal NumberOfDays(DOType type) : base(type) { }
+
+        /// <summary>
+        /// Decrypts the stored data and splits it into two words: element 0 is the stored day value
+        /// and element 1 is the second word, read at the same offset as the array length.
+        /// </summary>
+        protected ushort[] DecodeWordTable(byte[] password)
+        {
+            var tempData = new ushort[ResourceData.GetInt(4)];
+            var data = CryptoReader.DecryptData(this, ResourceData.GetInt(7), password);
+
+            tempData[0] = ShortConverter.ToUshort(data, 0);
+            tempData[1] = ShortConverter.ToUshort(data, ResourceData.GetInt(4));
+
+            return tempData;
+        }
+
+        protected override bool TryApplyChange(int operand, bool add, byte[] password, Lazy<DateTimeOffset> timestamp)
+        {
+            var decrypted = DecodeWordTable(password);
+
+            var original = decrypted[0];
+            var value = decrypted[1];
+
+            // A stored value equal to ResourceData.GetInt(32) refuses every change; EncodeValue
+            // also rejects operands at or above that value.
+            if(original == ResourceData.GetInt(32))
+                return false;
+
+            // An operand of zero means a single one-day step, and it applies only when
+            // Rules.IsDecrementAvailable reports false for the stored words and timestamp.
+            if(operand == 0)
+            {
+                if(Rules.IsDecrementAvailable(original, value, timestamp))
+                    return false;
+                operand = 1;
+            }
+
+            // Writes original plus or minus the operand without a range check here, so a
+            // subtraction can go below zero.
+            ValueWriter.Write(this, add ? original + operand : original - operand, password);
+            return false;
+        }
+        
+        /// <summary>
+        /// Accepts only the range 0 up to, but not including, ResourceData.GetInt(32), so the cast
+        /// to ushort cannot wrap.
+        /// </summary>
+        protected override byte[] EncodeValue(int operand)
+        {
+            if(operand < 0)
+                throw ArgumentErrors.OutOfRange(StringTable.GetString(18770));
+            if(operand >= ResourceData.GetInt(32))
+                throw ArgumentErrors.OutOfRange(StringTable.GetString(18770));
+            return ByteEncoder.ToArray((ushort) operand);
+        }
+    }
+
+    
+}
