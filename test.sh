@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Builds everything, then runs every test under Mono inside a network namespace that holds loopback alone
+# (nothing a test sends can leave 127.0.0.0/8). Ends on a plain "N passed, N failed" line.
+set -eu
+cd "$(dirname "$0")"
+dotnet build Security.sln -nologo -v q -clp:ErrorsOnly
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+result="$(mktemp -d)/results.xml"
+set +e
+unshare -rn sh -c 'ip link set lo up; exec xvfb-run -a mono "$0" tests/Security.Tests/bin/Debug/net48/Security.Tests.dll -noappdomain -parallel none -xml "$1"' "$runner" "$result"
+rc=$?
+set -e
+[ -f "$result" ] || { echo "0 passed, 1 failed"; exit 1; }
+passed=$(grep -o '<test [^>]*result="Pass"' "$result" | wc -l)
+failed=$(grep -o '<test [^>]*result="Fail"' "$result" | wc -l)
+echo "$passed passed, $failed failed"
+[ "$rc" -eq 0 ] && [ "$failed" -eq 0 ]
