@@ -232,7 +232,7 @@ namespace Annotations
 			}
 		}
 
-		[TypeConverter(typeof(EnumStringConverter<VariantType>)), Description("The type of the OPC node."), DefaultValue(VariantType.Boolean), Category("Node")]
+		[TypeConverter(typeof(EnumStringConverter<VariantType>)), Description("The type of the OPC node."), DefaultValue(VariantType.Bool), Category("Node")]
 		public VariantType Type {
 			get {
 				return type;
@@ -332,7 +332,7 @@ namespace Annotations
 			set {
 				if (this.value != value) {
 					this.value = value;
-					if (!(this.value is Array)) {
+					if (!(this.value is Array) || this.value is byte[]) {
 						return;
 					}
 					// Children are created only once; existing children are not rebuilt.
@@ -382,7 +382,7 @@ namespace Annotations
 			}
 		}
 
-		[TypeConverter(typeof(bool)), Description("A value indicating whether the node provides historical data."), Category("HasHistory")]
+		[TypeConverter(typeof(bool)), Description("A value indicating whether the node provides historical data."), Category("Node")]
 		public bool HasHistory {
 			get {
 				return hasHistory;

@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Annotations;
 using OpcWatch;
+using m = Annotations.ConstantTable;
+using o = Annotations.StringTable;
 
 namespace Annotations
 {

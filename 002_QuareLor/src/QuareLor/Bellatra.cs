@@ -88,7 +88,7 @@ namespace QuareLor
 		/// <returns>A new Rijndael key.</returns>
         public IRijndaelCryptKey CreateRijndaelCryptKey()
         {
-            return RijndaelCryptKey.Create();
+            return new RijndaelKeyPair { Key = BufferBase.GenerateRandomBytes(16), IV = BufferBase.GenerateRandomBytes(16) };
         }
 
 		/// <summary>
@@ -104,7 +104,7 @@ namespace QuareLor
             INetworkCBManager cbm = this.CreateNetworkCBManager();
             try
             {
-                cbm.Initialize(uriBox.Host, uriBox.Port);
+                cbm.Connect(uriBox.Host, uriBox.Port);
 
                 var boxName = uriBox.AbsolutePath;
                 boxName = boxName.Substring(boxName.IndexOf('/') + 1);
@@ -170,13 +170,13 @@ namespace QuareLor
                     return new CryptoExpirationDateTimeDO();
                 
                 case DOType.ExpirationDateRelative:
-                    return new ExpirationDateRelativeDO();
+                    return new ExpirationDateRelative();
 
                 case DOType.CryptoExpirationDateRelative:
                     return new CryptoExpirationDateRelativeDO();
 
                 case DOType.NumberOfDays:
-                    return new NumberOfDaysDO();
+                    return new NumberOfDays();
 
                 case DOType.CryptoNumberOfDays:
                     return new CryptoNumberOfDaysDO();
@@ -194,7 +194,7 @@ namespace QuareLor
                     return new CryptoCounterDO();
 
                 case DOType.Memory:
-                    return new MemoryDO();
+                    return new Memory();
 
                 case DOType.PasswordHash:
                     return new PasswordHashDO();
@@ -203,13 +203,13 @@ namespace QuareLor
                     return new CryptoPasswordHashDO();
 
                 case DOType.NetLicense:
-                    return new NetLicenseDO();
+                    return new NetLicense();
 
                 case DOType.ClientBinding:
-                    return new ClientBindingDO();
+                    return new ClientBinding();
 
                 case DOType.ServerBinding:
-                    return new ServerBindingDO();
+                    return new ServerBinding();
 
                 case DOType.CryptoClientBinding:
                     return new CryptoClientBindingDO();
@@ -218,10 +218,10 @@ namespace QuareLor
                     return new CryptoServerBindingDO();
 
                 case DOType.ClientGeoLicense:
-                    return new ClientGeoLicenseDO();
+                    return new ClientGeoLicense();
 
                 case DOType.ServerGeoLicense:
-                    return new ServerGeoLicenseDO();
+                    return new ServerGeoLicense();
 
                 case DOType.CryptoClientGeoLicense:
                     return new CryptoClientGeoLicenseDO();
@@ -243,7 +243,7 @@ namespace QuareLor
 		/// <returns>A certificate meta-data signature</returns>
         public ICDOSignature CreateCDOSignature()
         {
-            return CDOSignature.Create();
+            return new CryptoSignatureCreator();
         }
 
 		/// <summary>
@@ -253,7 +253,7 @@ namespace QuareLor
 		/// read, install, or remove SmartOS applications from a box.</returns>
         public IRumsManager CreateRumsManager()
         {
-            return RumsManager.Create();
+            return new RumsManager();
         }
 
 	    #endregion public members

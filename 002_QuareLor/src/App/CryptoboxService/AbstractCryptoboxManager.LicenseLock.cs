@@ -51,7 +51,7 @@ namespace App.CryptoboxService
             InstanceHolder058.cjt(this);
         }
 
-        protected virtual void Dispose(bool disposing)
+        protected internal virtual void Dispose(bool disposing)
         {
             InstanceHolder128.cpd(this);
         }

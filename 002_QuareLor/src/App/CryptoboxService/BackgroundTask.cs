@@ -29,28 +29,28 @@ namespace App.CryptoboxService {
                 if (what != false)
                 {
                     tokenSource.Dispose();
-                    // Clearing these makes a second release a no-op, but later use of TaskId,
-                    // Status2, Reset or Complete throws NullReferenceException.
+                    // Clearing these makes a second release a no-op, but later use of Code,
+                    // Status, Reset or Complete throws NullReferenceException.
                     tokenSource = null;
                     task = null;
                 }
             }
         }
-        public uint TaskId
+        public uint Code
         {
             get
             {
                 return (uint)task.Id;
             }
         }
-        public Exception Error2
+        public Exception Error
         {
             get
             {
                 return null;
             }
         }
-        public System.Threading.Tasks.TaskStatus Status2
+        public System.Threading.Tasks.TaskStatus Status
         {
             get
             {

@@ -19,6 +19,8 @@ namespace App.CryptoboxService
         internal ServerScanner()
         {
             this.scanPort = ResourceData.GetInt(53);
+            // Replies are awaited this long (ms) after sending.
+            this.timeout = 1000;
             this.listener = new UdpListener(this.scanPort, this.timeout);
             this.seenServers = new HashSet<Guid>();
         }
@@ -79,6 +81,7 @@ namespace App.CryptoboxService
 
             var response = new BroadcastResponse<KeyBlob>(this.OnReceipt);
             await this.listener.BroadcastAsync(request, response).ConfigureAwait(false);
+            await Task.Delay(this.timeout).ConfigureAwait(false);
 
             this.IsScanning = false;
         }

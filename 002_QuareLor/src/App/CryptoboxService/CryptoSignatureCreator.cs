@@ -21,8 +21,8 @@ namespace App.CryptoboxService
 
         public byte[] Create(object value, int boxName, RSAParameters rsaKeyPair)
         {
-            var keyPair = new RsaKey();
-            keyPair.ImportParameters(rsaKeyPair);
+            var keyPair = new BellatraRsaKey();
+            keyPair.Import(rsaKeyPair);
 
             return CreateSignature(value, boxName, keyPair);
         }
@@ -46,7 +46,7 @@ namespace App.CryptoboxService
             var unsignedData = Enumerable.ToArray(Enumerable.Concat((IEnumerable<byte>)BitConverter.GetBytes(boxName), data));
             var usedData = Hashing.Sha1(unsignedData);
 
-            var signature = rsaKeyPair.Sign(usedData);
+            var signature = rsaKeyPair.PrivateEncryptMeldaviaPadding(usedData);
 
             // The output is the MagicWord bytes followed by the RSA signature.
             return

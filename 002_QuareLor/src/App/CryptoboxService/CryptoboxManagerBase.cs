@@ -29,7 +29,7 @@ namespace App.CryptoboxService
             InstanceHolder058.cjt(this);
         }
 
-        protected virtual void Dispose(bool disposing)
+        protected internal virtual void Dispose(bool disposing)
         {
             // The null check makes a second Dispose a no-op, because the source is cleared on the
             // first pass.
@@ -119,7 +119,7 @@ namespace App.CryptoboxService
         /// Picks the session type from the box type reported for the handle. Only CbuSc and Cbu
         /// boxes are supported; any other type throws, with the type in the message.
         /// </summary>
-        protected QuareLor.CBIOS.ICryptobox OpenCryptobox(int boxId, int appId, object handle)
+        protected internal QuareLor.CBIOS.ICryptobox OpenCryptobox(int boxId, int appId, object handle)
         {
             QuareLor.CBIOS.BoxType boxType = default(QuareLor.CBIOS.BoxType);
             BoxInfo info = InstanceHolder116.cof(this, handle);
@@ -141,7 +141,7 @@ namespace App.CryptoboxService
         /// boxId is not forwarded: -1 is passed as the index, so the box is identified by the
         /// session handle instead.
         /// </summary>
-        protected QuareLor.CBIOS.ICryptobox OpenCryptoboxWithSession(int boxId, int appId, object handle)
+        protected internal QuareLor.CBIOS.ICryptobox OpenCryptoboxWithSession(int boxId, int appId, object handle)
         {
             return InstanceHolder113.cnz(this, -1, appId, handle);
         }

@@ -284,7 +284,7 @@ namespace App.CryptoboxService {
 
         public byte[] RSAEncryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, [ReadOnlyArray] byte[] password)
         {
-            return InstanceHolder090.RsaCrypt(InstanceHolder021.GetHost(this), this, ResourceData.GetInt(0) != 0, type, data, password);
+            return InstanceHolder090.RsaCrypt(InstanceHolder021.GetHost(this), this, ResourceData.GetInt(1) != 0, type, data, password);
         }
 
         public byte[] RSAEncryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, string password)
@@ -299,7 +299,7 @@ namespace App.CryptoboxService {
 
         public byte[] RSADecryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, [ReadOnlyArray] byte[] password)
         {
-            return InstanceHolder090.RsaCrypt(InstanceHolder021.GetHost(this), this, ResourceData.GetInt(1) != 0, type, data, password);
+            return InstanceHolder090.RsaCrypt(InstanceHolder021.GetHost(this), this, ResourceData.GetInt(0) != 0, type, data, password);
         }
 
         public byte[] RSADecryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, string password)

@@ -31,8 +31,8 @@ namespace App.CryptoboxService
         {
             // The cast throws InvalidCastException if the box's manager does not derive from
             // CryptoboxManagerBase; the box itself must also be a CryptoboxSession.
-            var manager = (CryptoboxManagerBase)box.Manager;
-            return await manager.ReceiveRequestAsync((CryptoboxSession)box, projectGuid, flRegenerate, description);
+            var manager = (CryptoboxManagerBase)box.GetCryptoboxManager();
+            return await manager.ReadBoxAsync((CryptoboxSession)box, projectGuid, flRegenerate, description);
         }
 
         public async Task<bool> IsGeneratedRequestAsync(ICryptobox box, string projectGuid)
@@ -47,16 +47,16 @@ namespace App.CryptoboxService
 
         private static async Task<bool> IsGeneratedRequestCoreAsync(ICryptobox box, string projectGuid)
         {
-            var manager = (CryptoboxManagerBase)box.Manager;
-            return await manager.IsGeneratedRequestAsync((CryptoboxSession)box, projectGuid);
+            var manager = (CryptoboxManagerBase)box.GetCryptoboxManager();
+            return await manager.CheckBoxAsync((CryptoboxSession)box, projectGuid);
         }
 
         private static async Task ExecuteActivationCoreAsync(ICryptobox box, string projectGuid, byte[] data)
         {
-            var manager = (CryptoboxManagerBase)box.Manager;
+            var manager = (CryptoboxManagerBase)box.GetCryptoboxManager();
             // The casts here carry the same CryptoboxManagerBase and CryptoboxSession requirement
             // as the request methods.
-            await manager.ExecuteActivationAsync((CryptoboxSession)box, projectGuid, data);
+            await manager.WriteBoxAsync((CryptoboxSession)box, projectGuid, data);
         }
     }
 }

@@ -10,7 +10,6 @@ namespace QuareLor.DO
         internal ClientBinding()
             : base(DOType.CryptoClientBinding, ResourceData.GetInt(28), false)
         {
-            BoxHandle = (ToggleState) ResourceData.GetInt(1);
             throw new NotSupportedException();
         }
 

@@ -35,7 +35,7 @@ namespace QuareLor.DO
         /// </summary>
         protected virtual byte[] ReadBlockAt(int size, int offset, byte[] password)
         {
-            return BoxHandle.Handle.ReadMemory(Ram, Offset + offset, size, password);
+            return BoxHandle.Handle.ReadRAM(Ram, Offset + offset, size, password);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace QuareLor.DO
         /// <param name="password"></param>
         protected virtual void WriteBlockAt(byte[] data, int offset, byte[] password)
         {
-            BoxHandle.Handle.WriteMemory(Ram, data, Offset + offset, password);
+            BoxHandle.Handle.WriteRAM(Ram, data, Offset + offset, password);
         }
 
         #endregion
@@ -113,7 +113,7 @@ namespace QuareLor.DO
         /// <returns></returns>
         protected DateTimeOffset GetServerTime()
         {
-            return InstanceHolder025.chf(BoxHandle.Handle).GetClock(BoxHandle.Handle);
+            return InstanceHolder025.chf(BoxHandle.Handle).GetBoxTime(BoxHandle.Handle);
         }
 
         protected Lazy<DateTimeOffset> CreateServerTimeLazy()

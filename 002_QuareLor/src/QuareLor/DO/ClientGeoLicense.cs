@@ -12,7 +12,6 @@ namespace QuareLor.DO
         /// </summary>
         internal ClientGeoLicense(): base((DOType) ResourceData.GetInt(31), ResourceData.GetInt(42), false)
         {
-            Initializer.Init(this, ToggleState.Enabled);
 
             throw NotSupportedErrors.Create();
         }

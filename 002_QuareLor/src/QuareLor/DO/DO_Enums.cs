@@ -17,7 +17,14 @@ namespace QuareLor.DO
 		/// <summary>
 		/// 17 is 0x11, which is Unlimited (1) with the 0x10 bit set.
 		/// </summary>
-		SignUnlimited = 17
+		SignUnlimited = 17,
+		Increment = Inc,
+		Decrement = Dec,
+		SetValue = Set,
+		AddValue = Inc,
+		SubtractValue = Dec,
+		SetUnlimited = Unlimited,
+		UnlimitedPassword = SignUnlimited
 	};
 
     /// <summary>
@@ -118,6 +125,8 @@ namespace QuareLor.DO
         /// <summary>
         /// The authorized (signed) operation cannot be done because of wrong signature or if you use PasswordHash when the password that has been set is is not valid
         /// </summary>
-        HashError = 0x4C
+        HashError = 0x4C,
+        InvalidPrepareArgument = 0x47,
+        InvalidPrepareArgument2 = 0x48
     };
 }

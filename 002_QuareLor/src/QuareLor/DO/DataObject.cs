@@ -19,7 +19,7 @@ namespace QuareLor.DO
         [DataMember]
         private CBIOS.RAMType _ram;
 
-        private ToggleState _boxHandle;
+        private BoxLink _boxHandle;
 
         /// <summary>
         /// Set once in the constructor from the server flag and never changed afterwards.
@@ -84,7 +84,7 @@ namespace QuareLor.DO
             }
         }
 
-        protected ToggleState BoxHandle
+        protected BoxLink BoxHandle
         {
             get
             {
@@ -107,6 +107,17 @@ namespace QuareLor.DO
                 // An object with no handle counts as not alive rather than throwing.
                 return BoxHandle != null ? BoxHandle.IsAlive : false;
             }
+        }
+
+        internal void Attach(CryptoboxSession session)
+        {
+            BoxHandle = new BoxLink(session);
+        }
+
+        internal void Detach()
+        {
+            if (BoxHandle != null)
+                BoxHandle.IsAlive = false;
         }
 
         protected void RequireNoBoxHandle()

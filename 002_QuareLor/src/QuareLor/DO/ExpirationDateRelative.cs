@@ -21,7 +21,7 @@ namespace QuareLor.DO
                 return daysLeft;
             if(daysLeft == 0)
                 return daysLeft;
-            var currentDays = DateTimeUtils.ToDaysAbsolute(TimeLeftSource.GetCurrentDateTime(this));
+            var currentDays = DateCodeConverter.ToDays(GetServerTime());
             return (daysLeft < currentDays) ? 0 : daysLeft - currentDays;
         }
 
@@ -39,18 +39,18 @@ namespace QuareLor.DO
             if(original[1] == 0)
             {
                 if(original[0] == 0)
-                    throw ErrorMapper.ToException((DoErrors) ResourceData.GetInt(29));
-                baseDays = DateTimeUtils.ToDaysAbsolute(timestamp.Value);
+                    throw new QuareLorException((DoErrors) ResourceData.GetInt(29));
+                baseDays = DateCodeConverter.ToDays(timestamp.Value);
             }
             else if(operand == 0)
-                ExpirationApplier.VerifyExpirationDate(DayValues.FromUshort(original[0]), DayValues.FromUshort(original[1]), timestamp);
+                ValidateDateCode(original[0], original[1], timestamp);
 
             // A zero operand on a date that is already anchored changes nothing and reports true.
             if(operand == 0 && baseDays == 0)
                 return true;
 
             var newvalue = baseDays + original[0];
-            var currentDays = DateTimeUtils.ToDaysAbsolute(timestamp.Value);
+            var currentDays = DateCodeConverter.ToDays(timestamp.Value);
 
             // Adding to an expired date counts from today, not from the old date. Subtracting past
             // today clears it to zero, the unlimited-or-unset value that Get passes through
@@ -66,7 +66,7 @@ namespace QuareLor.DO
 
             // Calls the base version directly, so the SetValue override below, with its guard and
             // padding, is skipped for this internal write.
-            base.ApplyOperationWithTime(DOOperationType.SetValue, ValueEncoder.Encode(this, newvalue, password), password, timestamp);
+            base.ApplyOperationWithTime(DOOperationType.SetValue, EncodeValue(newvalue), password, timestamp);
             return false;
         }
         
@@ -81,10 +81,10 @@ namespace QuareLor.DO
             // SetValue writes the date object after the guard check and pads the operand with a
             // zero block of ResourceData.GetInt(4) bytes, so a single-word operand reaches the
             // full record size.
-            DateObjectGuard.Check(this);
+            RequireBoxHandle();
             operand = System.Linq.Enumerable.ToArray(
                 System.Linq.Enumerable.Concat(operand, new byte[ResourceData.GetInt(4)]));
-            DateObjectWriter.SetDateObject(this, operand, password);
+            WriteBlock(operand, password);
         }
     }
 }

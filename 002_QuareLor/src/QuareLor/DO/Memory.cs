@@ -18,7 +18,7 @@ namespace QuareLor.DO
             // excludes the header.
             set
             {
-                ValidateObject();
+                RequireNoBoxHandle();
                 _size = value;
             }
         }
@@ -41,7 +41,7 @@ namespace QuareLor.DO
         public void Set(byte[] data, int offset, byte[] password)
         {
             CheckRange(data.Length, offset, password);
-            CryptoDataObject.EncryptDataAndWriteChunk(this, data, offset + MemoryLayout.GetHeaderSize(this), password);
+            WriteBlockAt(data, offset + MemoryLayout.GetHeaderSize(this), password);
         }
         public void Set(byte[] data, int offset, string password)
         {
@@ -60,7 +60,7 @@ namespace QuareLor.DO
         public byte[] Get(int size, int offset, byte[] password)
         {
             CheckRange(size, offset, password);
-            return CryptoDataObject.ReadAndDecryptDataChunk(this, size, offset + MemoryLayout.GetHeaderSize(this), password);
+            return ReadBlockAt(size, offset + MemoryLayout.GetHeaderSize(this), password);
         }
         public byte[] Get(int size, int offset, string password)
         {

@@ -14,7 +14,7 @@ namespace QuareLor.DO
         /// </summary>
         internal NetLicense(): base((DOType) ResourceData.GetInt(14), 0, true)
         {
-            Init(RAMType.BUILTIN_RAM_DEFAULT);
+            Ram = RAMType.BUILTIN_RAM_DEFAULT;
         }
 
         public void Set(AppLicensesRule ruleAppLic, byte[] adminPassword)
@@ -28,15 +28,15 @@ namespace QuareLor.DO
             else
                 CheckOperandValue(ruleAppLic.LicensesCount);
 
-            LicenseChannel.SetNetLicenses(LicenseChannel.Open(DeviceAccess.GetDevice(this)), ruleAppLic, adminPassword);
+            BoxHandle.Handle.SetAppLicenses(ruleAppLic, adminPassword);
         }
         public void Set(AppLicensesRule ruleAppLic, string adminPassword)
         {
-            SecureOperation.ConfigureNetLicense(this, ruleAppLic, InstanceHolder070.StringToBytes(adminPassword));
+            Set(ruleAppLic, InstanceHolder070.StringToBytes(adminPassword));
         }
         public AppLicensesRule Get()
         {
-            AppLicensesRule ruleAppLic = LicenseChannel.GetNetLicenses(LicenseChannel.Open(DeviceAccess.GetDevice(this)));
+            AppLicensesRule ruleAppLic = BoxHandle.Handle.GetAppLicenses();
             
             // The device reports unlimited as the ResourceData.GetInt(45) value, which is mapped
             // back to the GetInt(33) value callers use.
@@ -48,7 +48,7 @@ namespace QuareLor.DO
 
         public override int Get(byte[] password)
         {
-            return Device.GetLicense(this).LicensesCount;
+            return Get().LicensesCount;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace QuareLor.DO
         protected override byte[] EncodeValue(int operand)
         {
             CheckOperandValue(operand);
-            return ByteEncoder.ToArray((ushort)operand);
+            return BitConverter.GetBytes((ushort)operand);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace QuareLor.DO
         /// </summary>
         AppLicensesRule ApplyNetLicenseChanges(int count, bool isAdd)
         {
-            var license = Device.GetLicense(this);
+            var license = Get();
 
             if (license.LicensesCount == ResourceData.GetInt(33))
                 throw RuleErrors.CheckForRule();
@@ -96,7 +96,7 @@ namespace QuareLor.DO
 
         protected override bool TryApplyChange(int operand, bool add, byte[] password, Lazy<DateTimeOffset> timestamp)
         {
-            SecureOperation.ConfigureNetLicense(this, ApplyNetLicenseChanges(operand, add), password);
+            Set(ApplyNetLicenseChanges(operand, add), password);
             return false;
         }
 
@@ -105,12 +105,12 @@ namespace QuareLor.DO
             AppLicensesRule newAppLic;
             // A missing or empty operand counts as 1. Otherwise the first ushort of the operand is
             // used.
-            var count = (operand == null || operand.Length == 0) ? (ushort) 1 : ShortConverter.ToUshort(operand, 0);
+            var count = (operand == null || operand.Length == 0) ? (ushort) 1 : BitConverter.ToUInt16(operand, 0);
 
             switch (methodId)
             {
                 case DOOperationType.SetValue:
-                    newAppLic = Device.GetLicense(this);
+                    newAppLic = Get();
                     // SetValue keeps the other rule fields and replaces only the count, without
                     // CheckOperandValue.
                     newAppLic.LicensesCount = count;
@@ -132,7 +132,7 @@ namespace QuareLor.DO
                     throw InstanceHolder074.Create();
             }
 
-            SecureOperation.ConfigureNetLicense(this, newAppLic, password);
+            Set(newAppLic, password);
         }        
     }
 }

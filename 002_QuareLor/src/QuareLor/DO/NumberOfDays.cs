@@ -21,10 +21,10 @@ namespace QuareLor.DO
         protected ushort[] DecodeWordTable(byte[] password)
         {
             var tempData = new ushort[ResourceData.GetInt(4)];
-            var data = CryptoReader.DecryptData(this, ResourceData.GetInt(7), password);
+            var data = ReadBlock(ResourceData.GetInt(7), password);
 
-            tempData[0] = ShortConverter.ToUshort(data, 0);
-            tempData[1] = ShortConverter.ToUshort(data, ResourceData.GetInt(4));
+            tempData[0] = BitConverter.ToUInt16(data, 0);
+            tempData[1] = BitConverter.ToUInt16(data, ResourceData.GetInt(4));
 
             return tempData;
         }
@@ -45,14 +45,14 @@ namespace QuareLor.DO
             // Rules.IsDecrementAvailable reports false for the stored words and timestamp.
             if(operand == 0)
             {
-                if(Rules.IsDecrementAvailable(original, value, timestamp))
+                if(ValidateDateCode(original, value, timestamp))
                     return false;
                 operand = 1;
             }
 
             // Writes original plus or minus the operand without a range check here, so a
             // subtraction can go below zero.
-            ValueWriter.Write(this, add ? original + operand : original - operand, password);
+            Set(add ? original + operand : original - operand, password);
             return false;
         }
         
@@ -63,10 +63,10 @@ namespace QuareLor.DO
         protected override byte[] EncodeValue(int operand)
         {
             if(operand < 0)
-                throw ArgumentErrors.OutOfRange(StringTable.GetString(18770));
+                throw new ArgumentOutOfRangeException(StringTable.GetString(18770));
             if(operand >= ResourceData.GetInt(32))
-                throw ArgumentErrors.OutOfRange(StringTable.GetString(18770));
-            return ByteEncoder.ToArray((ushort) operand);
+                throw new ArgumentOutOfRangeException(StringTable.GetString(18770));
+            return BitConverter.GetBytes((ushort) operand);
         }
     }
 

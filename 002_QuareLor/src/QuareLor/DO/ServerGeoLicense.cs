@@ -12,6 +12,8 @@ namespace QuareLor.DO
         /// </summary>
         internal ServerGeoLicense(): base((DOType) ResourceData.GetInt(39), ResourceData.GetInt(42)) { }
 
+        protected ServerGeoLicense(DOType type): base(type, ResourceData.GetInt(42)) { }
+
         public void Set(GeoData geoData)
         {
             throw NotSupportedErrors.Create();
@@ -38,7 +40,7 @@ namespace QuareLor.DO
             // flag byte where any nonzero value means binding is needed.
             var rawData = ReadStruct<MixedRecord>(0, null);
 
-            var timestamp = TimestampConverter.ToDateTimeOffset((int) rawData.Word);
+            var timestamp = System.DateTimeOffset.FromUnixTimeSeconds((int) rawData.Word);
 
             result.status       = (BindingStatus) rawData.ByteA;
             result.isNeedToBind = rawData.ByteB > 0;
@@ -49,7 +51,7 @@ namespace QuareLor.DO
 
         public void Bind()
         {
-            Binder.RequestStartBind(this);
+            Set();
         }
 
     }

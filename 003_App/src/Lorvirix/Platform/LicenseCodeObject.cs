@@ -209,7 +209,8 @@ namespace Lorvirix.Platform
 		{
 			bool v = true;
 
-			byte[] l = MachineCode;
+			// A licence without a machine code (null) is compared as an empty code.
+			byte[] l = MachineCode ?? new byte[0];
 			byte[] m = Machine.GetLocalMachineCode();
 
 			// Only the shorter length is compared, so a stored code that is a prefix of the local
@@ -319,7 +320,7 @@ namespace Lorvirix.Platform
 		public override string ToString()
 		{
 			// The storage mode is cast to LicenseCodeStorage only for its name in the text.
-			return string.Format("{0} @ '{1}' using {2}", (LicenseCodeStorage)StorageMode, storageMechanism, StoragePath);
+			return string.Format("{0} @ '{1}' using {2}", (LicenseCodeStorage)StorageMode, StoragePath, storageMechanism);
 		}
 
 		protected override void Dispose(bool disposing)

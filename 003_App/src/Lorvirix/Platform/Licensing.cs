@@ -18,5 +18,6 @@ namespace Lorvirix.Platform
         Default,
         Machine,
         Software,
+        Custom = Machine,
     }
 }

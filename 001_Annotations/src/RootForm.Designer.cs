@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using OpcWatch;
+
+namespace Annotations
+{
+    public sealed partial class RootForm
+    {
+        private void InitializeComponent()
+        {
+            components = new Container();
+            toolStrip = new ToolStrip();
+            toolStripButton11 = new ToolStripButton("About");
+            var statusStrip = new StatusStrip();
+            statusLabel = new ToolStripStatusLabel();
+            splitContainer = new SplitContainer();
+            discovery = new CtrlDiscovery();
+            treeView = new TreeView();
+            imageList = new ImageList(components);
+            splitContainer2 = new SplitContainer();
+            propertyGrid = new PropertyGrid();
+            tabControl = new TabControl();
+            tabPage1 = new TabPage("History");
+            tabPage2 = new TabPage("History filter");
+            tabPage3 = new TabPage("Watch list");
+            history = new CtrlHistory();
+            historyFilter = new CtrlHistoryFilter();
+            dataGridViewProject = new DataGridView();
+            bsProject = new BindingSource(components);
+
+            toolStrip.Items.Add(toolStripButton11);
+            toolStripButton11.Click += toolStripButton11_Click;
+            statusStrip.Items.Add(statusLabel);
+            // Icons in the order of the Tags WatchNode.Image gives them (ConstantTable 5920-5960).
+            imageList.Images.AddRange(new[] { InstanceHolder137.alw(), InstanceHolder58.afu(), InstanceHolder105.ajk(),
+                InstanceHolder108.ajq(), InstanceHolder54.afm(), InstanceHolder98.aiw() });
+            treeView.ImageList = imageList;
+            treeView.Dock = DockStyle.Fill;
+            treeView.AfterSelect += treeView_AfterSelect;
+            discovery.Dock = DockStyle.Top;
+            splitContainer.Dock = DockStyle.Fill;
+            splitContainer.Size = new Size(1000, 650);
+            splitContainer.SplitterDistance = 360;
+            splitContainer.Panel1.Controls.Add(treeView);
+            splitContainer.Panel1.Controls.Add(discovery);
+            splitContainer.Panel2.Controls.Add(splitContainer2);
+            splitContainer2.Dock = DockStyle.Fill;
+            splitContainer2.Orientation = Orientation.Horizontal;
+            splitContainer2.Size = new Size(636, 650);
+            splitContainer2.SplitterDistance = 360;
+            splitContainer2.Panel1.Controls.Add(propertyGrid);
+            splitContainer2.Panel2.Controls.Add(tabControl);
+            propertyGrid.Dock = DockStyle.Fill;
+            tabControl.Dock = DockStyle.Fill;
+            tabControl.TabPages.AddRange(new[] { tabPage1, tabPage2, tabPage3 });
+            history.Dock = DockStyle.Fill;
+            tabPage1.Controls.Add(history);
+            historyFilter.Dock = DockStyle.Fill;
+            tabPage2.Controls.Add(historyFilter);
+            dataGridViewProject.Dock = DockStyle.Fill;
+            dataGridViewProject.ReadOnly = true;
+            dataGridViewProject.AllowUserToAddRows = false;
+            dataGridViewProject.DataSource = bsProject;
+            tabPage3.Controls.Add(dataGridViewProject);
+
+            ClientSize = new Size(1000, 700);
+            Controls.Add(splitContainer);
+            Controls.Add(toolStrip);
+            Controls.Add(statusStrip);
+            Text = "OPC Node Watch";
+        }
+
+        /// <summary>No settings are stored yet; attaches the tree's drawing of an unfocused selection.</summary>
+        private void LoadSettings()
+        {
+            treeView.DrawMode = TreeViewDrawMode.OwnerDrawText;
+            treeView.DrawNode += TreeNodeDrawing.DrawNodeHandler ?? (TreeNodeDrawing.DrawNodeHandler = TreeNodeDrawing.Instance.DrawNode);
+            historyFilter.HistoryRequested += historyFilter_HistoryRequested;
+            initialized = true;
+        }
+
+        /// <summary>Connects the chosen project, shows its nodes and starts watching them.</summary>
+        private void discovery_OnDiscover(object sender, DiscoveryEventArgs e)
+        {
+            var monitor = new ProjectMonitor(e.Project);
+            try {
+                monitor.Connect();
+            } catch (Exception ex) {
+                statusLabel.Text = ex.Message;
+                return;
+            }
+            lock (syncRoot) {
+                projects[e.Project] = monitor;
+                currentProject = new KeyValuePair<WatchProject, ProjectMonitor>(e.Project, monitor);
+            }
+            monitor.NodeChanged += (s, a) => BeginInvoke((Action)(() => {
+                propertyGrid.Refresh();
+                bsProject.ResetBindings(false);
+            }));
+            treeView.Nodes.Clear();
+            AddNodes(treeView.Nodes, e.Project.Nodes);
+            bsProject.DataSource = monitor.Watched;
+            statusLabel.Text = e.Project.Uri;
+            monitor.StartMonitoring();
+        }
+
+        private static void AddNodes(TreeNodeCollection into, List<WatchNode> nodes)
+        {
+            var sorted = new List<WatchNode>(nodes);
+            sorted.Sort(new NodeComparer());
+            foreach (var node in sorted) {
+                var item = into.Add(node.Name);
+                item.Tag = node;
+                item.ImageIndex = item.SelectedImageIndex = (int)node.Image.Tag;
+                AddNodes(item.Nodes, node.Nodes);
+            }
+        }
+
+        private void treeView_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            var node = (WatchNode)e.Node.Tag;
+            propertyGrid.SelectedObject = node;
+            history.Node = node;
+            historyFilter.Node = node;
+        }
+
+        private void historyFilter_HistoryRequested(object sender, NodeEventArgs e)
+        {
+            currentProject.Value?.ReadHistory(e.Node);
+            history.Node = null;
+            history.Node = e.Node;
+        }
+
+        private void toolStripButton11_Click(object sender, EventArgs e)
+        {
+            using (var about = new AboutForm()) {
+                about.ShowDialog(this);
+            }
+        }
+    }
+}
