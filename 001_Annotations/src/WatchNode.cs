@@ -189,7 +189,7 @@ namespace Annotations
 					return image;
 				}
 				// Array values take precedence over the node kind when choosing the icon.
-				if (value != null && value is Array) {
+				if (value != null && value is Array && !(value is byte[])) {
 					image = InstanceHolder58.afu();
 					image.Tag = ConstantTable.pz(5924);
 				} else if ((int)InstanceHolder120.akq(this) == ConstantTable.pz(5928)) {

@@ -63,7 +63,7 @@ namespace Security.Tests.Annotations
                 var tree = Ui.Get<TreeView>(form, "treeView");
                 var plant = tree.Nodes.Cast<TreeNode>().Single();
                 Assert.Equal(new[] { "Tank", "Reset", "Log", "Label", "Running", "Serial" }, plant.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                Assert.Equal(new[] { 3, 2, 5, 0, 0, 0 }, plant.Nodes.Cast<TreeNode>().Select(n => n.ImageIndex));
+                Assert.Equal(new[] { 3, 2, 5, 0, 0, 0 }, plant.Nodes.Cast<TreeNode>().Select(n => n.ImageIndex + 100 * (int)((WatchNode)n.Tag).Image.Tag));
                 Assert.Equal(1, StandIn.Find(tree.Nodes, "Levels").ImageIndex);
                 Assert.Equal(new[] { "Counter", "Reason" }, StandIn.Find(tree.Nodes, "Reset").Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Equal(TreeViewDrawMode.OwnerDrawText, tree.DrawMode);
@@ -132,6 +132,7 @@ namespace Security.Tests.Annotations
                 var form = server.Open();
                 other.Connect();
                 var setpoint = (WatchNode)StandIn.Find(Ui.Get<TreeView>(form, "treeView").Nodes, "Setpoint").Tag;
+                Ui.Get<TabControl>(form, "tabControl").SelectedIndex = 2;
                 var rows = Ui.Get<DataGridView>(form, "dataGridViewProject").Rows.Cast<DataGridViewRow>();
                 other.WriteNode("Plant.Tank.Setpoint", "", 30.5);
                 Ui.Pump(() => 30.5.Equals(setpoint.RawValue));
@@ -155,6 +156,7 @@ namespace Security.Tests.Annotations
                 var tree = Ui.Get<TreeView>(form, "treeView");
                 tree.SelectedNode = StandIn.Find(tree.Nodes, "Temperature");
                 var filter = Ui.Get<CtrlHistoryFilter>(form, "historyFilter");
+                Ui.Get<TabControl>(form, "tabControl").SelectedIndex = 1;
                 Assert.True(Ui.Get<Panel>(filter, "grpDate").Visible);
                 Ui.Get<CheckBox>(filter, "checkBox1").Checked = true;
                 Ui.Get<DateTimePicker>(filter, "dtFrom").Value = new DateTime(2026, 12, 1, 8, 30, 0, DateTimeKind.Utc).ToLocalTime();

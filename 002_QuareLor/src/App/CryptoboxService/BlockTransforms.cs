@@ -62,7 +62,11 @@ namespace App.CryptoboxService
             BigInteger power = FromBigEndian(exponent);
             BigInteger mod = FromBigEndian(modulus);
             BigInteger result = BigInteger.ModPow(message, power, mod);
-            return ToBigEndian(result);
+            // Each encrypted block keeps the modulus length, so the decrypting side can split them.
+            byte[] block = ToBigEndian(result);
+            byte[] padded = new byte[length];
+            Array.Copy(block, ResourceData.GetInt(0), padded, length - block.Length, block.Length);
+            return padded;
         }
 
         static internal byte[] ApplyTransform(byte[] exponent, byte[] modulus, byte[] data, BufferTransform unpad)
@@ -153,9 +157,8 @@ namespace App.CryptoboxService
 
         static internal byte[] ExtractPayload(byte[] data)
         {
+            // The leading zero byte of the block is already gone: ToBigEndian drops it.
             int position = ResourceData.GetInt(0);
-            if (data[position++] != 0)
-                throw new CryptographicException(StringLookup.Get(18654));
             byte blockType = data[position++];
             if (blockType != ResourceData.GetInt(4))
                 throw new CryptographicException(StringLookup.Get(18683));
