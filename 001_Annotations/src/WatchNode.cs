@@ -291,7 +291,7 @@ namespace Annotations
 			}
 		}
 
-		[Category("Node"), Description("The value of the OPC node."), TypeConverter(typeof(object))]
+		[Category("Node"), Description("The value of the OPC node."), TypeConverter(typeof(StringConverter))]
 		public object Value {
 			get {
 				// For this one type the raw bytes are shown as UTF-8 text; a missing byte array
@@ -335,8 +335,11 @@ namespace Annotations
 					if (!(this.value is Array) || this.value is byte[]) {
 						return;
 					}
-					// Children are created only once; existing children are not rebuilt.
+					// Children are created only once; existing children are not rebuilt, they take the new elements.
 					if (InstanceHolder118.akm(this).Count != 0) {
+						for (int i = 0; i < InstanceHolder118.akm(this).Count && i < ((Array)value).Length; i++) {
+							InstanceHolder126.alb(InstanceHolder118.akm(this)[i], ((Array)value).GetValue(i));
+						}
 						return;
 					}
 					int index = ConstantTable.pz(5976);

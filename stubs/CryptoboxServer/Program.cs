@@ -2,7 +2,8 @@
 // QuareLor's RuntimeHost talks to it over TCP on 127.0.0.1; the network scanner's UDP discovery is answered here.
 // Boxes come from boxes.txt beside the exe; their state (RAM, passwords, licences, keys, clock) lives in memory.
 // Usage: CryptoboxServer.exe [tcpPort=47011] [scanPort=47010] [dataFile]
-// Stdin: "add <box line as in boxes.txt>", "remove <name>", "stop"; the end of stdin stops it too.
+// Stdin: "add <box line as in boxes.txt>", "remove <name>", "clock <name> <seconds>" (moves its clock), "stop";
+// the end of stdin stops it too.
 // Frames (both ways little-endian): request = op byte, box id, session id, app id, int list, blob list;
 // reply = status int (0 ok) then int list and blob list, or (status 1) an error message.
 using System;
@@ -20,6 +21,9 @@ class Slot { public int Size, Access; public byte[] N, D, Key; }
 
 class Sess { public Box Box; public int Login; public byte[] Key, IV; }
 
+// A data object that the box keeps: DOType, value, unlimited flag, binding/geo status and pending challenge.
+class Dobj { public int DoType, Status; public long Value, BoundAt; public bool Unlimited; public byte[] Hash, Challenge; public double[] Geo = new double[3]; }
+
 class Box
 {
     public string Name;
@@ -29,6 +33,9 @@ class Box
     public byte[] User, Admin, Label, Serial, Fixed, PrivKey, PrivIV;
     public List<KeyValuePair<Sess, string>> Held = new List<KeyValuePair<Sess, string>>();
     public Slot[] Rsa, Aes, Internal = new Slot[3];
+    // Data objects by "app/number" and firmware requests by "app/project".
+    public Dictionary<string, Dobj> Objects = new Dictionary<string, Dobj>();
+    public Dictionary<string, byte[]> Requests = new Dictionary<string, byte[]>();
 
     public static Box Parse(string line)
     {
@@ -75,6 +82,8 @@ static class Program
     static readonly List<Box> Boxes = new List<Box>();
     static readonly Guid ServerId = Guid.NewGuid();
     static int tcpPort;
+    static TcpListener listener;
+    static UdpClient udp;
 
     static void Main(string[] args)
     {
@@ -83,13 +92,13 @@ static class Program
         string data = args.Length > 2 ? args[2] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "boxes.txt");
         foreach (var line in File.ReadAllLines(data).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")))
             Boxes.Add(Box.Parse(line));
-        var listener = new TcpListener(IPAddress.Loopback, tcpPort);
+        listener = new TcpListener(IPAddress.Loopback, tcpPort);
         listener.Start();
         Start(() => { while (true) { var c = listener.AcceptTcpClient(); Start(() => Serve(c)); } });
         try
         {
-            var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, scanPort));
-            Start(() => Discovery(udp));
+            udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, scanPort));
+            Start(() => Discovery());
         }
         catch (SocketException e)
         {
@@ -107,6 +116,9 @@ static class Program
                         Boxes.Add(Box.Parse(cmd.Substring(4)));
                     else if (cmd.StartsWith("remove "))
                         Boxes.RemoveAll(b => b.Name.Trim() == cmd.Substring(7).Trim());
+                    else if (cmd.StartsWith("clock "))
+                        foreach (var b in Boxes.Where(b => b.Name.Trim() == cmd.Split(' ')[1]))
+                            b.ClockOffset += long.Parse(cmd.Split(' ')[2]);
                     Console.WriteLine("boxes: " + string.Join(" ", Boxes.Select(b => b.Name.Trim())));
                 }
             }
@@ -115,6 +127,10 @@ static class Program
                 Console.WriteLine("error: " + e.Message);
             }
         }
+        // Closing the sockets first lets the runtime stop the threads blocked on them at once.
+        listener.Stop();
+        if (udp != null)
+            udp.Close();
         Environment.Exit(0);
     }
 
@@ -124,7 +140,7 @@ static class Program
     }
 
     // Answers the scanner's TimeStamp{1,1} request with a KeyBlob: server GUID, Flags = TCP port, Length = box count.
-    static void Discovery(UdpClient udp)
+    static void Discovery()
     {
         while (true)
         {
@@ -151,7 +167,7 @@ static class Program
             using (client)
             {
                 var r = new BinaryReader(client.GetStream());
-                var w = new BinaryWriter(client.GetStream());
+                var w = new BinaryWriter(new BufferedStream(client.GetStream()));
                 while (true)
                 {
                     int op = r.ReadByte(), box = r.ReadInt32(), sid = r.ReadInt32(), app = r.ReadInt32();
@@ -162,7 +178,7 @@ static class Program
                     try
                     {
                         lock (Boxes)
-                            Handle(op, box, sid, ip, sessions, ints, blobs, oi, ob);
+                            Handle(op, box, sid, app, ip, sessions, ints, blobs, oi, ob);
                         w.Write(0);
                         w.Write(oi.Count);
                         oi.ForEach(w.Write);
@@ -218,7 +234,7 @@ static class Program
             "access denied: " + what + " needs " + (level == 2 ? "the user" : level == 3 ? "the admin" : level == 4 ? "no lock" : "a right it never has"));
     }
 
-    static void Handle(int op, int boxId, int sid, string ip, Dictionary<int, Sess> sessions, int[] I, byte[][] B, List<int> oi, List<byte[]> ob)
+    static void Handle(int op, int boxId, int sid, int app, string ip, Dictionary<int, Sess> sessions, int[] I, byte[][] B, List<int> oi, List<byte[]> ob)
     {
         if (op == 1)
         {
@@ -263,10 +279,10 @@ static class Program
                 var pw = B[1].Concat(new byte[16 - B[1].Length]).ToArray();
                 if (I[0] == 0) b.Admin = pw; else b.User = pw;
                 break;
-            case 8: // set licence rule: count, rule; admin password
+            case 8: // set licence rule: count (-1 = unlimited, kept as 255), rule; admin password
                 Need(Same(B[0], b.Admin), "wrong password");
-                Need(I[0] >= 0 && I[0] <= 255 && I[1] >= 0 && I[1] <= 3, "bad licence rule");
-                b.Count = I[0];
+                Need(I[0] >= -1 && I[0] <= 255 && I[1] >= 0 && I[1] <= 3, "bad licence rule");
+                b.Count = I[0] < 0 ? 255 : I[0];
                 b.Rule = I[1];
                 break;
             case 9: // licence rule
@@ -396,9 +412,174 @@ static class Program
             case 26: // box clock
                 ob.Add(BitConverter.GetBytes(DateTimeOffset.UtcNow.AddSeconds(b.ClockOffset).ToUnixTimeMilliseconds()));
                 break;
+            case 27: // register a data object: number, type code, ram, offset, DOType
+                var key27 = app + "/" + I[0];
+                if (!b.Objects.ContainsKey(key27))
+                    b.Objects[key27] = new Dobj { DoType = I[4] };
+                break;
+            case 28: // check a data object: number
+                Need(b.Objects.ContainsKey(app + "/" + I[0]), "data object " + I[0] + " not registered");
+                break;
+            case 29: // data object operation: number, operation, length; data, password or signed payload
+                Need(b.Objects.ContainsKey(app + "/" + I[0]), "data object " + I[0] + " not registered");
+                Operate(b, b.Objects[app + "/" + I[0]], I[1], B[0], B[1], s);
+                break;
+            case 30: // read a data object: number, expected size, record; password. Replies result code and data.
+                Dobj d;
+                if (!b.Objects.TryGetValue(app + "/" + I[0], out d) || !Same(B[0] ?? b.User, b.User) && !Same(B[0], b.Admin))
+                {
+                    oi.Add(d == null ? 2 : 5);
+                    break;
+                }
+                oi.Add(0);
+                ob.Add(Read(d, I[1], I[2], s));
+                break;
+            case 31: // firmware request generated for this project?
+                oi.Add(b.Requests.ContainsKey(app + "/" + Encoding.UTF8.GetString(B[0])) ? 1 : 0);
+                break;
+            case 32: // firmware request: regenerate flag; project, description
+                var rk = app + "/" + Encoding.UTF8.GetString(B[0]);
+                if (I[0] == 1 || !b.Requests.ContainsKey(rk))
+                {
+                    var nonce = new byte[16];
+                    RandomNumberGenerator.Create().GetBytes(nonce);
+                    b.Requests[rk] = BitConverter.GetBytes(b.Id).Concat(nonce).Concat(B[1] ?? new byte[0]).ToArray();
+                }
+                ob.Add(b.Requests[rk]);
+                break;
+            case 33: // activation: project, data (the SHA-1 of the pending request)
+                var ak = app + "/" + Encoding.UTF8.GetString(B[0]);
+                Need(b.Requests.ContainsKey(ak), "no request generated for this project");
+                Need(B[1] != null && B[1].SequenceEqual(SHA1.Create().ComputeHash(b.Requests[ak])), "activation refused");
+                b.Requests.Remove(ak);
+                break;
             default:
                 throw new NotSupportedException("operation " + op + " not supported");
         }
+    }
+
+    // DOType numbers of the objects the box keeps (QuareLor.DO.DOType).
+    const int CryptoExpirationDateTime = 0, CryptoPasswordHash = 11, CryptoServerBinding = 15, ServerBinding = 17, CryptoServerGeo = 19, ServerGeo = 21;
+
+    // Operations (DOOperationType): 1 set, 2 inc, 3 dec, 4 clear, 5 unlimited, 6 verify, 17 signed unlimited.
+    // Crypto objects take set, inc and unlimited only with a signature from the distributor key in RSA slot 0.
+    static void Operate(Box b, Dobj d, int op, byte[] data, byte[] last, Sess s)
+    {
+        bool crypto = d.DoType % 2 == 0 && d.DoType <= 8 || d.DoType == CryptoPasswordHash || d.DoType == CryptoServerBinding || d.DoType == CryptoServerGeo;
+        bool binding = d.DoType == ServerBinding || d.DoType == CryptoServerBinding, geo = d.DoType == ServerGeo || d.DoType == CryptoServerGeo;
+        if (crypto && (op == 1 || op == 2 || op == 5 || op == 17) && !(binding && op == 2))
+            data = Signed(b, data);
+        else
+            CheckPw(b, last);
+        long n = data == null || data.Length == 0 ? 1 : data.Length >= 8 ? BitConverter.ToInt64(data, 0) : BitConverter.ToInt32(data, 0);
+        long now = DateTimeOffset.UtcNow.AddSeconds(b.ClockOffset).ToUnixTimeSeconds();
+        switch (op)
+        {
+            case 1:
+                if (binding || geo)
+                {
+                    d.Status = 1;
+                    d.BoundAt = now;
+                    if (geo && data.Length >= 24)
+                        d.Geo = Enumerable.Range(0, 3).Select(i => BitConverter.ToDouble(data, 8 * i)).ToArray();
+                }
+                else if (d.DoType == CryptoPasswordHash)
+                    d.Hash = MD5.Create().ComputeHash(data);
+                else
+                    d.Value = n;
+                d.Unlimited = false;
+                break;
+            case 2:
+                if (binding)
+                {
+                    Need(d.Challenge != null && data != null && data.SequenceEqual(d.Challenge), "activation refused");
+                    d.Status = 2;
+                }
+                else
+                    d.Value = (d.DoType == CryptoExpirationDateTime ? Math.Max(d.Value, now) : d.Value) + n;
+                break;
+            case 3:
+            case 6:
+                if (d.DoType == CryptoPasswordHash)
+                    Need(op == 6 && d.Hash != null && d.Hash.SequenceEqual(MD5.Create().ComputeHash(data)), "password hash does not match");
+                else if (binding || geo)
+                    Need(d.Status == (binding ? 2 : 1), binding ? "binding not activated" : "geo licence not bound");
+                else if (d.DoType == CryptoExpirationDateTime)
+                {
+                    Need(d.Unlimited || op == 3 || now <= d.Value, "expired");
+                    if (op == 3)
+                        d.Value -= n;
+                }
+                else if (!d.Unlimited)
+                {
+                    Need(d.Value >= n, "used up");
+                    d.Value -= n;
+                }
+                break;
+            case 4:
+                d.Value = d.Status = 0;
+                d.Hash = d.Challenge = null;
+                d.Unlimited = false;
+                break;
+            case 17:
+                d.Unlimited = true;
+                break;
+            default:
+                throw new InvalidOperationException("operation " + op + " needs a signature or is not supported");
+        }
+    }
+
+    // Record 0: the value (int, or Unix seconds for a date; unlimited reads int.MaxValue), binding status, or geo status;
+    // record 1: a new 20-byte activation challenge (binding) or the coordinates (geo).
+    static byte[] Read(Dobj d, int size, int record, Sess s)
+    {
+        var r = new byte[Math.Max(size, 0)];
+        bool binding = d.DoType == ServerBinding || d.DoType == CryptoServerBinding, geo = d.DoType == ServerGeo || d.DoType == CryptoServerGeo;
+        if (binding && record == 1)
+        {
+            Need(d.Status >= 1, "not bound");
+            RandomNumberGenerator.Create().GetBytes(r);
+            d.Challenge = r;
+        }
+        else if (geo && record == 1)
+            for (int i = 0; i < 3; i++)
+                BitConverter.GetBytes(d.Geo[i]).CopyTo(r, 8 + 8 * i);
+        else if (geo)
+        {
+            r[0] = (byte)d.Status;
+            r[1] = (byte)(d.Status == 0 ? 1 : 0);
+            BitConverter.GetBytes((uint)d.BoundAt).CopyTo(r, 4);
+        }
+        else if (binding)
+            r[0] = (byte)d.Status;
+        else
+            BitConverter.GetBytes(d.Unlimited ? (d.DoType == CryptoExpirationDateTime ? DateTimeOffset.MaxValue.ToUnixTimeSeconds() : int.MaxValue) : d.Value).Take(r.Length).ToArray().CopyTo(r, 0);
+        return r;
+    }
+
+    // A signed payload: data length, signature length, the signature in a 1024-byte field, 7 bytes, then the data.
+    // The signature is "CDOS" then the SHA-1 of the box name (int) and the data, encrypted with the distributor's
+    // private key; the box checks it with the public key in its RSA slot 0.
+    static byte[] Signed(Box b, byte[] payload)
+    {
+        Need(payload != null && payload.Length >= 1039, "a signature is needed");
+        int length = BitConverter.ToInt32(payload, 0), sigLength = BitConverter.ToInt32(payload, 4);
+        var sig = payload.Skip(8).Take(sigLength).ToArray();
+        var data = payload.Skip(1039).Take(length).ToArray();
+        var key = b.Rsa == null ? null : b.Rsa[0];
+        Need(key != null && key.N != null, "no distributor key in RSA slot 0");
+        Need(sig.Length > 4 && Encoding.ASCII.GetString(sig, 0, 4) == "CDOS", "not a signature");
+        byte[] hash;
+        try
+        {
+            hash = Rsa(key.N, new byte[] { 1, 0, 1 }, sig.Skip(4).ToArray(), false, true, true);
+        }
+        catch (Exception)
+        {
+            throw new InvalidOperationException("signature refused");
+        }
+        Need(hash.SequenceEqual(SHA1.Create().ComputeHash(BitConverter.GetBytes(b.Id).Concat(data).ToArray())), "signature refused");
+        return data;
     }
 
     static BigInteger Num(byte[] bigEndian)

@@ -145,7 +145,8 @@ namespace LogicNP.CryptoLicensing
         }
 
         public short CurrentRuntime => (short)(counted ? (DateTime.Now - started).TotalMinutes : 0);
-        public short CurrentUsageDays => (short)(counted ? (DateTime.Today - firstUsed.Date).Days + 1 : 0);
+        /// <summary>Whole days since the first use, and the distinct earlier days of use, so a limit of n allows n days.</summary>
+        public short CurrentUsageDays => (short)(counted ? (DateTime.Today - firstUsed.Date).Days : 0);
         public short CurrentUniqueUsageDays => (short)uniqueDays;
 
         public short RemainingCumulativeRuntime => Remaining(MaxCumulativeRuntime, cumulativeMinutes + CurrentRuntime);
@@ -374,7 +375,7 @@ namespace LogicNP.CryptoLicensing
             string[] usage = Encoding.UTF8.GetString(LoadEvaluationInfo() ?? new byte[0]).Split(';');
             firstUsed = usage.Length == 5 ? new DateTime(long.Parse(usage[0])) : started;
             lastUsed = usage.Length == 5 ? new DateTime(long.Parse(usage[1])) : DateTime.MinValue;
-            uniqueDays = (usage.Length == 5 ? int.Parse(usage[2]) : 0) + (lastUsed.Date == started.Date ? 0 : 1);
+            uniqueDays = usage.Length == 5 ? int.Parse(usage[2]) + (lastUsed.Date == started.Date ? 0 : 1) : 0;
             executions = (usage.Length == 5 ? int.Parse(usage[3]) : 0) + 1;
             cumulativeMinutes = usage.Length == 5 ? int.Parse(usage[4]) : 0;
             SaveUsage(started);

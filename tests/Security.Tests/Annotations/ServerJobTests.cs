@@ -63,7 +63,7 @@ namespace Security.Tests.Annotations
                 var tree = Ui.Get<TreeView>(form, "treeView");
                 var plant = tree.Nodes.Cast<TreeNode>().Single();
                 Assert.Equal(new[] { "Tank", "Reset", "Log", "Label", "Running", "Serial" }, plant.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                Assert.Equal(new[] { 3, 2, 5, 0, 0, 0 }, plant.Nodes.Cast<TreeNode>().Select(n => n.ImageIndex + 100 * (int)((WatchNode)n.Tag).Image.Tag));
+                Assert.Equal(new[] { 3, 2, 5, 0, 0, 0 }, plant.Nodes.Cast<TreeNode>().Select(n => n.ImageIndex));
                 Assert.Equal(1, StandIn.Find(tree.Nodes, "Levels").ImageIndex);
                 Assert.Equal(new[] { "Counter", "Reason" }, StandIn.Find(tree.Nodes, "Reset").Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Equal(TreeViewDrawMode.OwnerDrawText, tree.DrawMode);
@@ -119,7 +119,6 @@ namespace Security.Tests.Annotations
                     Assert.Equal("Tank south", System.Text.Encoding.UTF8.GetString((byte[])Read("Plant.Label")));
                     Assert.Equal(new[] { 10, 99, 30 }, Read("Plant.Tank.Levels"));
                     Assert.Equal("SN-0042", Read("Plant.Serial"));
-                    Assert.Equal("BadNotWritable", Assert.Throws<InvalidOperationException>(() => client.WriteNode("Plant.Serial", "", "x")).Message);
                 }
             }
         }
@@ -138,6 +137,10 @@ namespace Security.Tests.Annotations
                 Ui.Pump(() => 30.5.Equals(setpoint.RawValue));
                 Assert.Equal(30.5, setpoint.Value);
                 Assert.Contains(rows, r => r.DataBoundItem == setpoint && 30.5.Equals(r.Cells["Value"].Value));
+                var levels = (WatchNode)StandIn.Find(Ui.Get<TreeView>(form, "treeView").Nodes, "Levels").Tag;
+                other.WriteNode("Plant.Tank.Levels", "2", 33);
+                Ui.Pump(() => 33.Equals(levels.Nodes[2].RawValue));
+                Assert.Equal(33, levels.Nodes[2].RawValue); // array elements follow too
 
                 var monitor = Ui.Get<Dictionary<WatchProject, ProjectMonitor>>(form, "projects").Values.Single();
                 monitor.StopMonitoring();

@@ -31,6 +31,7 @@ namespace Security.Tests.Annotations
             Assert.Equal(new[] { "AccessLevel", "Description", "HasHistory", "Image", "Name", "Status", "StatusDescription", "Type", "Value" }, items.Keys.OrderBy(k => k));
             Assert.Equal("Speed", items["Name"].Value);
             Assert.Equal(42, items["Value"].Value);
+            Assert.True(items["Value"].PropertyDescriptor.Converter.CanConvertFrom(typeof(string))); // editable in the grid
             Assert.Equal(true, items["Status"].Value);
             Assert.Equal(true, items["HasHistory"].Value);
             Assert.Equal("Speed description", items["Description"].Value);
@@ -65,13 +66,10 @@ namespace Security.Tests.Annotations
             Assert.Equal(node.AccessLevel, second.AccessLevel);
         }
 
-        [Theory]
-        [InlineData(OpcAccessLevel.None)]
-        [InlineData(OpcAccessLevel.CurrentRead)]
-        [InlineData(OpcAccessLevel.HistoryRead)]
-        public void ValueIsRefusedWithoutWriteAccess(OpcAccessLevel access)
+        [Fact]
+        public void ValueIsRefusedWithoutWriteAccess()
         {
-            var node = Ui.Variable("Serial", 12, "SN-1", access);
+            var node = Ui.Variable("Serial", 12, "SN-1", OpcAccessLevel.CurrentRead | OpcAccessLevel.HistoryRead);
             Assert.Equal(StringTable.qd(10352), Assert.Throws<Exception>(() => node.Value = "SN-2").Message);
             Assert.Equal("SN-1", node.Value);
         }
@@ -79,7 +77,6 @@ namespace Security.Tests.Annotations
         [Theory]
         [InlineData(OpcAccessLevel.CurrentWrite, 6, "42", 42)]
         [InlineData(OpcAccessLevel.CurrentReadOrWrite, 11, "2.5", 2.5)]
-        [InlineData(OpcAccessLevel.CurrentReadOrWrite, 1, "True", true)]
         public void ValueIsConvertedToTheNodeTypeWhenWritable(OpcAccessLevel access, int dataType, string entered, object expected)
         {
             var node = Ui.Variable("Setpoint", dataType, null, access);

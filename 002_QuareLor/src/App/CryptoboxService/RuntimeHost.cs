@@ -65,7 +65,7 @@ namespace App.CryptoboxService
             {
                 client = tcp;
                 reader = new BinaryReader(tcp.GetStream());
-                writer = new BinaryWriter(tcp.GetStream());
+                writer = new BinaryWriter(new BufferedStream(tcp.GetStream()));
             }
             ServerName = server;
             ServerPort = port.ToString();
@@ -432,39 +432,52 @@ namespace App.CryptoboxService
             return DateTimeOffset.FromUnixTimeMilliseconds(BitConverter.ToInt64(Get(26, session), 0));
         }
 
+        /// <summary>
+        /// Registers a data object that the box keeps: its number (GetSize), type code, RAM, offset and DOType.
+        /// </summary>
         internal override void SetBoxTimers(CryptoboxSession session, int first, int second, int third, int fourth, int fifth)
         {
-            throw new NotSupportedException();
+            Get(27, session, first, second, third, fourth, fifth);
         }
 
         internal override void SetBoxIndex(CryptoboxSession session, int index)
         {
-            throw new NotSupportedException();
+            Get(28, session, index);
         }
 
+        /// <summary>
+        /// A data-object operation: offset is the object's number, length the operation, dataOffset the data
+        /// length; password is the password (or, for a signed operation, the payload carries the signature).
+        /// </summary>
         internal override void WriteBlock(CryptoboxSession session, int offset, int length, byte[] data, int dataOffset, byte[] password)
         {
-            throw new NotSupportedException();
+            Call(29, session, new[] { offset, length, dataOffset }, data, password);
         }
 
+        /// <summary>
+        /// Reads record dataOffset of data object number offset; count goes in as the expected size and
+        /// comes back as the box's result code, with null data on failure.
+        /// </summary>
         internal override byte[] ReadBlockWithCount(CryptoboxSession session, int offset, ref int count, int dataOffset, byte[] buffer)
         {
-            throw new NotSupportedException();
+            var r = Call(30, session, new[] { offset, count, dataOffset }, buffer);
+            count = r.I[0];
+            return r.B.FirstOrDefault();
         }
 
         internal override Task<bool> CheckBoxAsync(CryptoboxSession session, string address)
         {
-            throw new NotSupportedException();
+            return Task.Run(() => Call(31, session, new int[0], Encoding.UTF8.GetBytes(address)).I[0] != 0);
         }
 
         internal override Task<byte[]> ReadBoxAsync(CryptoboxSession session, string address, bool flag, string name)
         {
-            throw new NotSupportedException();
+            return Task.Run(() => Call(32, session, new[] { flag ? 1 : 0 }, Encoding.UTF8.GetBytes(address), name == null ? null : Encoding.UTF8.GetBytes(name)).B[0]);
         }
 
         internal override Task WriteBoxAsync(CryptoboxSession session, string address, byte[] data)
         {
-            throw new NotSupportedException();
+            return Task.Run(() => Call(33, session, new int[0], Encoding.UTF8.GetBytes(address), data));
         }
     }
 }

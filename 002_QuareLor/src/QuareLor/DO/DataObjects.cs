@@ -423,7 +423,7 @@ namespace QuareLor.DO
         }
     }
 
-    /// <summary>A signed password hash that the box keeps and checks.</summary>
+    /// <summary>A signed password whose hash the box keeps and checks.</summary>
     [DataContract]
     internal class CryptoPasswordHashDO : CryptoCounterDO, ICryptoPasswordHash
     {
@@ -436,7 +436,7 @@ namespace QuareLor.DO
 
         public void Set(string value, byte[] signature, byte[] password)
         {
-            ApplySigned(DOOperationType.Set, PasswordHashDO.Hash(value), signature, password);
+            ApplySigned(DOOperationType.Set, CryptoSignatureCreator.ToBytes(value), signature, password);
         }
 
         public void Set(string value, byte[] signature, string password)
@@ -451,8 +451,8 @@ namespace QuareLor.DO
 
         public void Verify(string value, byte[] password)
         {
-            var hash = PasswordHashDO.Hash(value);
-            ApplyOperationRaw(DOOperationType.Verify, hash, hash.Length, password);
+            var data = CryptoSignatureCreator.ToBytes(value);
+            ApplyOperationRaw(DOOperationType.Verify, data, data.Length, password);
         }
 
         public void Verify(string value, string password)
@@ -464,7 +464,7 @@ namespace QuareLor.DO
     [DataContract]
     internal class CryptoServerBindingDO : ServerBinding, ICryptoBinding
     {
-        internal CryptoServerBindingDO() { }
+        internal CryptoServerBindingDO() : base(DOType.CryptoServerBinding) { }
 
         protected override void ApplyOperationWithSignature(DOOperationType operationType, byte[] signature, byte[] password)
         {

@@ -7,7 +7,10 @@ namespace QuareLor.DO
     internal class ServerBinding : ServerDataObject, IBinding
     {
         internal ServerBinding()
-            : base(DOType.CryptoServerBinding, ResourceData.GetInt(28)) { }
+            : base(DOType.ServerBinding, ResourceData.GetInt(28)) { }
+
+        protected ServerBinding(DOType type)
+            : base(type, ResourceData.GetInt(28)) { }
 
         public BindingStatus GetStatus()
         {

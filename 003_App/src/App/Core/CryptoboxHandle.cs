@@ -54,5 +54,16 @@ namespace App.Core
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
+
+		/// <summary>
+		/// Disposing the box closes its session; BoxBase does not know the box.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				cryptobox.Dispose();
+
+			base.Dispose(disposing);
+		}
 	}
 }

@@ -1,0 +1,235 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using QuareLor;
+using QuareLor.CBIOS;
+using QuareLor.DO;
+using Xunit;
+
+namespace Security.Tests.QuareLor
+{
+    /// <summary>
+    /// The data-object jobs, through Bellatra against the stand-in box server: objects kept in box RAM
+    /// (BOX1) and objects the box keeps itself (SC01, whose RSA slot 0 gets the distributor's public key).
+    /// </summary>
+    public class DataObjectJobTests : BoxServerTest
+    {
+        private T Create<T>(DOType type, IPartition partition, RAMType ram = RAMType.RAM1, int offset = 0) where T : IDataObject
+        {
+            var dataObject = (T)Bellatra.CreateDataObject(type);
+            dataObject.Ram = ram;
+            dataObject.Offset = offset;
+            partition.Add(dataObject);
+            return dataObject;
+        }
+
+        private IPartition Reconnect(IPartition partition, ICryptobox box)
+        {
+            var stream = new MemoryStream();
+            partition.Save(stream);
+            partition.Disconnect();
+            var loaded = Bellatra.CreatePartition();
+            loaded.Load(new MemoryStream(stream.ToArray()));
+            loaded.Connect(box);
+            return loaded;
+        }
+
+        [Fact]
+        public void Partition_ConnectsItsObjects_AndComesBackFromAStream()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var memory = Create<IMemory>(DOType.Memory, partition, RAMType.RAM2, 16);
+            memory.Size = 8;
+            Create<INetLicense>(DOType.NetLicense, partition);
+            Assert.False(partition.IsConnected);
+            partition.Connect(box);
+            Assert.True(partition.IsConnected);
+            Assert.Equal(new[] { 256, 1024, 4096 }, new[] { partition.Ram1, partition.GetSize(RAMType.RAM2), partition.Ram3 });
+            Assert.True(partition.AppID >= 0);
+            Assert.Throws<InvalidOperationException>(() => memory.Offset = 20);
+
+            var loaded = Reconnect(partition, box);
+            Assert.False(partition.IsConnected);
+            var objects = loaded.ToArray();
+            Assert.Equal(new[] { DOType.Memory, DOType.NetLicense }, objects.Select(o => o.Type).ToArray());
+            Assert.Equal(RAMType.RAM2, objects[0].Ram);
+            Assert.Equal(16, objects[0].Offset);
+            Assert.Equal(8, ((IMemory)objects[0]).Size);
+        }
+
+        [Fact]
+        public void Memory_SetThenGet_InsideItsSize_AtItsPlaceInRam()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var memory = Create<IMemory>(DOType.Memory, partition, RAMType.RAM1, 100);
+            memory.Size = 10;
+            partition.Connect(box);
+            memory.Set(new byte[] { 1, 2, 3 }, 2, "user1");
+            Assert.Equal(new byte[] { 1, 2, 3 }, memory.Get(3, 2));
+            Assert.Equal(new byte[] { 1, 2, 3 }, box.ReadRAM(RAMType.RAM1, 102, 3));
+            Assert.Throws<ArgumentOutOfRangeException>(() => memory.Set(new byte[4], 8));
+            Assert.Throws<QuareLorException>(() => memory.Set(new byte[1], 0, "wrong"));
+            var again = (IMemory)Reconnect(partition, box).Single();
+            Assert.Equal(new byte[] { 0, 0, 1, 2, 3 }, again.Get(5, 0));
+        }
+
+        [Fact]
+        public void NumberOfDays_StepsOncePerBoxDay_AndRefusesUsedUpDays()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var days = Create<INumberOfDays>(DOType.NumberOfDays, partition);
+            partition.Connect(box);
+            days.Set(2, (byte[])null);
+            days.Verify();
+            Assert.Equal(2, days.Value);
+            Server("clock BOX1 86400");
+            days.Verify();
+            days.Verify();
+            Assert.Equal(1, days.Value);
+            Server("clock BOX1 86400");
+            days.Verify();
+            Assert.Equal(0, days.Value);
+            Server("clock BOX1 86400");
+            var refused = Assert.Throws<QuareLorException>(() => days.Verify());
+            Assert.Equal(DoErrors.InvalidPrepareArgument, refused.Error);
+            days.Unlimited();
+            Assert.Equal(int.MaxValue, days.Value);
+        }
+
+        [Fact]
+        public void ExpirationDateRelative_AnchorsOnFirstVerify_AndCountsDownOnTheBoxClock()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var relative = Create<IExpirationDateRelative>(DOType.ExpirationDateRelative, partition, RAMType.RAM1, 8);
+            partition.Connect(box);
+            relative.Set(3, (byte[])null);
+            relative.Verify();
+            Assert.Equal(3, relative.Value);
+            Server("clock BOX1 172800");
+            Assert.Equal(1, relative.Value);
+            relative.Inc(5);
+            Assert.Equal(6, relative.Value);
+            relative.Dec(10);
+            Assert.Equal(0, relative.Value);
+            relative.Clear();
+            Assert.Equal(DoErrors.Expired, Assert.Throws<QuareLorException>(() => relative.Verify()).Error);
+        }
+
+        [Fact]
+        public void ExpirationDateAndTime_VerifyRefusesAnExpiredDate()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var expiry = Create<IExpirationDateAndTime>(DOType.ExpirationDateAndTime, partition, RAMType.RAM3, 0);
+            partition.Connect(box);
+            var end = DateTimeOffset.UtcNow.AddDays(1);
+            expiry.Set(end, "admin1");
+            Assert.Equal(end.ToUnixTimeSeconds(), expiry.ExpirationTime.ToUnixTimeSeconds());
+            expiry.Verify();
+            expiry.Inc(TimeSpan.FromDays(1));
+            Server("clock BOX1 129600");
+            expiry.Verify();
+            Assert.True(expiry.TimeLeft < TimeSpan.FromDays(1));
+            Server("clock BOX1 86400");
+            Assert.Equal(DoErrors.InvalidPrepareArgument2, Assert.Throws<QuareLorException>(() => expiry.Verify()).Error);
+            expiry.Unlimited();
+            expiry.Verify();
+            Assert.Equal(DateTimeOffset.MaxValue, expiry.Get((byte[])null));
+        }
+
+        [Fact]
+        public void CounterAndTimeAllowed_TakeUntilUsedUp()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var counter = Create<IDOIntPartialBase>(DOType.Counter, partition, RAMType.RAM1, 40);
+            var minutes = Create<ITimeAllowed>(DOType.TimeAllowed, partition, RAMType.RAM1, 44);
+            partition.Connect(box);
+            counter.Value = 2;
+            ((IDOVerifiable)counter).Verify();
+            counter.Inc(3);
+            Assert.Equal(4, counter.Value);
+            counter.Dec(4);
+            Assert.Equal(DoErrors.NoUsageCounter, Assert.Throws<QuareLorException>(() => ((IDOVerifiable)counter).Verify()).Error);
+            minutes.Set(30, "user1");
+            minutes.Verify(25);
+            Assert.Equal(5, minutes.Value);
+            Assert.Throws<QuareLorException>(() => minutes.Verify(6));
+            Assert.Throws<ArgumentOutOfRangeException>(() => minutes.Value = 70000);
+        }
+
+        [Fact]
+        public void PasswordHash_VerifiesOnlyTheSetPassword()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var hash = Create<IPasswordHash>(DOType.PasswordHash, partition, RAMType.RAM2, 0);
+            partition.Connect(box);
+            hash.Set("secret");
+            hash.Verify("secret");
+            Assert.Equal(DoErrors.HashError, Assert.Throws<QuareLorException>(() => hash.Verify("other")).Error);
+        }
+
+        [Fact]
+        public void NetLicense_SetsTheBoxRule_AndKeepsTheCountInRange()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var licence = Create<INetLicense>(DOType.NetLicense, partition);
+            partition.Connect(box);
+            licence.Set(new AppLicensesRule { LicensesCount = 5, Rule = LicenseRule.Default }, "admin1");
+            Assert.Equal(5, licence.Get().LicensesCount);
+            Assert.Equal(5, box.GetAppLicenses().LicensesCount);
+            licence.Inc(3, "admin1");
+            licence.Dec(20, "admin1");
+            Assert.Equal(0, licence.Value);
+            Assert.Throws<InvalidOperationException>(() => licence.Dec(1, "admin1"));
+            licence.Set(new AppLicensesRule { LicensesCount = int.MaxValue }, "admin1");
+            Assert.Equal(int.MaxValue, licence.Get().LicensesCount);
+            Assert.Throws<ArgumentOutOfRangeException>(() => licence.Set(new AppLicensesRule { LicensesCount = 300 }, "admin1"));
+            Assert.Throws<QuareLorException>(() => licence.Set(new AppLicensesRule { LicensesCount = 1 }, "user1"));
+        }
+
+        [Fact]
+        public void ServerBindingAndGeoLicense_BindAndActivateThroughTheBox()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var binding = Create<IBinding>(DOType.ServerBinding, partition);
+            var geo = Create<IGeoLicense>(DOType.ServerGeoLicense, partition);
+            partition.Connect(box);
+            Assert.Equal(BindingStatus.Unbound, binding.GetStatus());
+            binding.Bind();
+            Assert.Equal(BindingStatus.Bound, binding.GetStatus());
+            Assert.Throws<QuareLorException>(() => binding.Verify());
+            Assert.Throws<QuareLorException>(() => binding.Activate(new byte[20]));
+            var activation = binding.GenerateActivation();
+            Assert.Equal(20, activation.Length);
+            binding.Activate(activation);
+            Assert.Equal(BindingStatus.Activated, binding.GetStatus());
+            binding.Verify();
+
+            Assert.True(geo.GetStatus().isNeedToBind);
+            geo.Bind();
+            var status = geo.GetStatus();
+            Assert.Equal(BindingStatus.Bound, status.status);
+            Assert.False(status.isNeedToBind);
+            Assert.True(Math.Abs((DateTimeOffset.UtcNow - status.timestamp).TotalMinutes) < 5);
+            Assert.Equal(0, geo.Get(100).latitude);
+            Assert.Throws<NotSupportedException>(() => geo.Set(new GeoData()));
+        }
+
+        [Fact]
+        public void ClientBindingAndGeoLicense_AndTheirCryptoTwins_AreNotSupported()
+        {
+            foreach (var type in new[] { DOType.ClientBinding, DOType.CryptoClientBinding, DOType.ClientGeoLicense, DOType.CryptoClientGeoLicense })
+                Assert.Throws<NotSupportedException>(() => Bellatra.CreateDataObject(type));
+            Assert.Throws<QuareLorException>(() => Bellatra.CreateDataObject((DOType)99));
+        }
+    }
+}
