@@ -21,7 +21,8 @@ class Slot { public int Size, Access; public byte[] N, D, Key; }
 
 class Sess { public Box Box; public int Login; public byte[] Key, IV; }
 
-// A data object that the box keeps: DOType, value, unlimited flag, binding/geo status and pending challenge.
+// A data object that the box keeps (one per application and object number): DOType, value, unlimited flag,
+// binding/geo status and pending challenge.
 class Dobj { public int DoType, Status; public long Value, BoundAt; public bool Unlimited; public byte[] Hash, Challenge; public double[] Geo = new double[3]; }
 
 class Box

@@ -60,6 +60,19 @@ namespace Security.Tests.QuareLor
         }
 
         [Fact]
+        public void Partition_Reloaded_KeepsTheObjectsTheBoxKeepsApart()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            Create<IBinding>(DOType.ServerBinding, partition);
+            Create<IGeoLicense>(DOType.ServerGeoLicense, partition);
+            var objects = Reconnect(partition, box).ToArray();
+            ((IBinding)objects[0]).Bind();
+            Assert.Equal(BindingStatus.Bound, ((IBinding)objects[0]).GetStatus());
+            Assert.Equal(BindingStatus.Unbound, ((IGeoLicense)objects[1]).GetStatus().status);
+        }
+
+        [Fact]
         public void Memory_SetThenGet_InsideItsSize_AtItsPlaceInRam()
         {
             var box = Open("BOX1");
@@ -230,6 +243,65 @@ namespace Security.Tests.QuareLor
             foreach (var type in new[] { DOType.ClientBinding, DOType.CryptoClientBinding, DOType.ClientGeoLicense, DOType.CryptoClientGeoLicense })
                 Assert.Throws<NotSupportedException>(() => Bellatra.CreateDataObject(type));
             Assert.Throws<QuareLorException>(() => Bellatra.CreateDataObject((DOType)99));
+        }
+
+        [Fact]
+        public void CryptoObjects_TakeOnlySignaturesOfTheDistributorKeyTheBoxHolds()
+        {
+            var box = (ICbuScCryptobox)Open("SC01");
+            var rsa = new RSACryptoServiceProvider(1024);
+            var pair = rsa.ExportParameters(true);
+            var distributor = Bellatra.CreateBellatraRsaKey();
+            distributor.Import(pair);
+            var publicHalf = Bellatra.CreateCbuScRsaKey();
+            publicHalf.Import(rsa.ExportParameters(false));
+            box.SetKeyRSA(0, publicHalf, box.GetKeyInfoRSA(0));
+            var partition = Bellatra.CreatePartition();
+            var counter = Create<ICDOIntBase>(DOType.CryptoCounter, partition);
+            var password = Create<ICryptoPasswordHash>(DOType.CryptoPasswordHash, partition);
+            var expiry = Create<ICryptoExpirationDateTime>(DOType.CryptoExpirationDateTime, partition);
+            partition.Connect(box);
+            var signer = Bellatra.CreateCDOSignature();
+
+            counter.Set(5, signer.Create(5, box.BoxName, distributor));
+            counter.Inc(2, signer.Create(2, box.BoxName, pair));
+            counter.Dec(3);
+            Assert.Equal(4, counter.Value);
+            Assert.Throws<QuareLorException>(() => counter.Set(9, signer.Create(9, box.BoxName, Bellatra.CreateBellatraRsaKey())));
+            Assert.Throws<QuareLorException>(() => counter.Set(9, signer.Create(9, box.BoxName + 1, distributor)));
+            Assert.Throws<QuareLorException>(() => counter.Set(9, signer.Create(8, box.BoxName, distributor)));
+            counter.Unlimited(signer.Create(box.BoxName, distributor));
+            Assert.Equal(int.MaxValue, counter.Value);
+
+            password.Set("secret", signer.Create("secret", box.BoxName, distributor));
+            password.Verify("secret");
+            Assert.Throws<QuareLorException>(() => password.Verify("other"));
+
+            var end = DateTimeOffset.UtcNow.AddHours(1);
+            expiry.Set(end, signer.Create(end, box.BoxName, distributor));
+            expiry.Verify();
+            Assert.Equal(end.ToUnixTimeSeconds(), expiry.ExpirationTime.ToUnixTimeSeconds());
+            Server("clock SC01 7200");
+            Assert.Throws<QuareLorException>(() => expiry.Verify());
+            expiry.Inc(TimeSpan.FromHours(3), signer.Create(TimeSpan.FromHours(3), box.BoxName, distributor));
+            expiry.Verify();
+        }
+
+        [Fact]
+        public void RumsManager_GeneratesARequest_AndTakesItsActivation()
+        {
+            var box = Open("BOX1");
+            var rums = Bellatra.CreateRumsManager();
+            const string project = "6b1f0d4e-project";
+            Assert.False(rums.IsGeneratedRequestAsync(box, project).Result);
+            var request = rums.ReceiveRequestAsync(box, project, false, "first").Result;
+            Assert.True(rums.IsGeneratedRequestAsync(box, project).Result);
+            Assert.Equal(request, rums.ReceiveRequestAsync(box, project, false, "again").Result);
+            var regenerated = rums.ReceiveRequestAsync(box, project, "new").Result;
+            Assert.NotEqual(request, regenerated);
+            Assert.ThrowsAny<Exception>(() => rums.ExecuteActivationAsync(box, project, SHA1.Create().ComputeHash(request)).Wait());
+            rums.ExecuteActivationAsync(box, project, SHA1.Create().ComputeHash(regenerated)).Wait();
+            Assert.False(rums.IsGeneratedRequestAsync(box, project).Result);
         }
     }
 }

@@ -26,6 +26,7 @@ namespace QuareLor.DO
         /// </summary>
         internal readonly bool isEnabled;
 
+        [DataMember]
         private int _currentValue;
 
         private int _maxValue;

@@ -242,7 +242,8 @@ namespace QuareLor.DO
 
         internal CryptoCounterDO() : this(DOType.CryptoCounter) { }
 
-        protected internal CryptoCounterDO(DOType type) : base(type, ValueSize) { }
+        // The box knows each object it keeps by its number: one per type here.
+        protected internal CryptoCounterDO(DOType type) : base(type, 0x100 + (int) type) { }
 
         public int Value
         {
