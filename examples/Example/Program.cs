@@ -4,6 +4,7 @@ using App.Core;
 using Lorvirix.Platform;
 using QuareLor;
 using QuareLor.CBIOS;
+using QuareLor.DO;
 
 namespace Example
 {
@@ -26,8 +27,24 @@ namespace Example
                 box.Login(CryptoboxLoginType.User, "user1");
                 Console.WriteLine("logged in: " + box.LoginInfo);
                 Console.WriteLine("random: " + BitConverter.ToString(box.Rand(8)));
+                DataObjectPart(bellatra, box);
                 AppPart(bellatra, port);
             }
+        }
+
+        /// <summary>
+        /// A data object kept in box RAM: a number of days in a partition connected to the box.
+        /// </summary>
+        private static void DataObjectPart(Bellatra bellatra, ICryptobox box)
+        {
+            var partition = bellatra.CreatePartition();
+            var days = (INumberOfDays)bellatra.CreateDataObject(DOType.NumberOfDays);
+            days.Offset = 64;
+            partition.Add(days);
+            partition.Connect(box);
+            days.Set(30, "user1");
+            days.Verify();
+            Console.WriteLine("days left: {0}", days.Value);
         }
 
         /// <summary>
