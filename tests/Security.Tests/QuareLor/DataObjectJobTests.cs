@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text;
 using QuareLor;
 using QuareLor.CBIOS;
 using QuareLor.DO;
@@ -226,6 +227,9 @@ namespace Security.Tests.QuareLor
             binding.Activate(activation);
             Assert.Equal(BindingStatus.Activated, binding.GetStatus());
             binding.Verify();
+            binding.Clear("user1");
+            binding.Set(Encoding.UTF8.GetBytes("user1"));
+            Assert.Equal(BindingStatus.Bound, binding.GetStatus());
 
             Assert.True(geo.GetStatus().isNeedToBind);
             geo.Bind();

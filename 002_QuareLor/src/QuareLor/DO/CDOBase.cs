@@ -22,7 +22,7 @@ namespace QuareLor.DO
 
         #region IDOBase Members
 
-        public void Set([ReadOnlyArray] byte[] signature)
+        void ICDOSettable.Set([ReadOnlyArray] byte[] signature)
         {
             Set(signature, (byte[]) null);
         }
@@ -44,7 +44,7 @@ namespace QuareLor.DO
             Set(signature, InstanceHolder070.ckr(password));
         }
 
-        public void Inc(byte[] signature)
+        void ICDOIncrementable.Inc(byte[] signature)
         {
             Inc(signature, (byte[]) null);
         }
@@ -59,7 +59,7 @@ namespace QuareLor.DO
             Inc(signature, InstanceHolder070.ckr(password));
         }
 
-        public void Unlimited(byte[] signature)
+        void ICDOUnlimitable.Unlimited(byte[] signature)
         {
             Unlimited(signature, (byte[]) null);
         }
