@@ -42,7 +42,7 @@ namespace QuareLor.DO
                 return false;
 
             // An operand of zero means a single one-day step, and it applies only when
-            // Rules.IsDecrementAvailable reports false for the stored words and timestamp.
+            // ValidateDateCode reports false for the stored words and timestamp.
             if(operand == 0)
             {
                 if(ValidateDateCode(original, value, timestamp))
