@@ -279,8 +279,6 @@ namespace QuareLor.CBIOS
     public enum RAMType
     {
         RAM1 = 1,
-        Default = RAM1,
-        BUILTIN_RAM_DEFAULT = RAM1,
         RAM2 = 2,
         RAM3 = 3
     }

@@ -40,7 +40,7 @@ namespace QuareLor.DO
         protected DataObject(DOType type, int dataObject, bool isServerDataObject = false)
         {
             Type = type;
-            _ram = CBIOS.RAMType.Default;
+            _ram = CBIOS.RAMType.RAM1;
 
             CurrentValue = dataObject;
             isEnabled = isServerDataObject;

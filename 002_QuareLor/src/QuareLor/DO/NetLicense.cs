@@ -14,7 +14,7 @@ namespace QuareLor.DO
         /// </summary>
         internal NetLicense(): base((DOType) ResourceData.GetInt(14), 0, true)
         {
-            Ram = RAMType.BUILTIN_RAM_DEFAULT;
+            Ram = RAMType.RAM1;
         }
 
         public void Set(AppLicensesRule ruleAppLic, byte[] adminPassword)
