@@ -6,9 +6,11 @@ set -eu
 cd "$(dirname "$0")"
 dotnet build Security.sln -nologo -v q -clp:ErrorsOnly
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-result="$(mktemp -d)/results.xml"
+work="$(mktemp -d)"
+trap 'rm -rf "$work"' EXIT
+result="$work/results.xml"
 set +e
-unshare -rn --pid --fork --mount-proc sh -c 'ip link set lo up; xvfb-run -a mono "$0" tests/Security.Tests/bin/Debug/net48/Security.Tests.dll -noappdomain -parallel none -xml "$1"' "$runner" "$result"
+TMPDIR="$work" unshare -rn --pid --fork --mount-proc sh -c 'ip link set lo up; xvfb-run -a mono "$0" tests/Security.Tests/bin/Debug/net48/Security.Tests.dll -noappdomain -parallel none -xml "$1"' "$runner" "$result"
 rc=$?
 set -e
 [ -f "$result" ] || { echo "0 passed, 1 failed"; exit 1; }
