@@ -135,6 +135,24 @@ namespace Security.Tests.QuareLor
         }
 
         [Fact]
+        public void ExpirationDateRelative_VerifyRefusesADateThatHasRunOut_OrABoxDayBeforeItsAnchor()
+        {
+            var box = Open("BOX1");
+            var partition = Bellatra.CreatePartition();
+            var relative = Create<IExpirationDateRelative>(DOType.ExpirationDateRelative, partition);
+            partition.Connect(box);
+            relative.Set(5, (byte[])null);
+            relative.Verify();
+            Server("clock BOX1 -86400");
+            Assert.Equal(DoErrors.InvalidPrepareArgument, Assert.Throws<QuareLorException>(() => relative.Verify()).Error);
+            Server("clock BOX1 432000");
+            relative.Verify();
+            Server("clock BOX1 172800");
+            Assert.Equal(0, relative.Value);
+            Assert.Equal(DoErrors.InvalidPrepareArgument2, Assert.Throws<QuareLorException>(() => relative.Verify()).Error);
+        }
+
+        [Fact]
         public void ExpirationDateAndTime_VerifyRefusesAnExpiredDate()
         {
             var box = Open("BOX1");
@@ -289,6 +307,24 @@ namespace Security.Tests.QuareLor
             Assert.Throws<QuareLorException>(() => expiry.Verify());
             expiry.Inc(TimeSpan.FromHours(3), signer.Create(TimeSpan.FromHours(3), box.BoxName, distributor));
             expiry.Verify();
+        }
+
+        [Fact]
+        public void CryptoBindingAndGeoLicense_NeverActOnTheirPlainTwinsState()
+        {
+            var box = Open("SC01");
+            var partition = Bellatra.CreatePartition();
+            var binding = Create<IBinding>(DOType.ServerBinding, partition);
+            var cryptoBinding = Create<ICryptoBinding>(DOType.CryptoServerBinding, partition);
+            var geo = Create<IGeoLicense>(DOType.ServerGeoLicense, partition);
+            var cryptoGeo = Create<ICryptoGeoLicense>(DOType.CryptoServerGeoLicense, partition);
+            partition.Connect(box);
+            binding.Bind();
+            geo.Bind();
+            Assert.Equal(BindingStatus.Unbound, cryptoBinding.GetStatus());
+            Assert.Equal(BindingStatus.Unbound, cryptoGeo.GetStatus().status);
+            Assert.Throws<QuareLorException>(() => cryptoBinding.Set(new byte[] { 1, 2, 3 }));
+            Assert.Throws<QuareLorException>(() => cryptoGeo.Set(new byte[] { 1, 2, 3 }));
         }
 
         [Fact]

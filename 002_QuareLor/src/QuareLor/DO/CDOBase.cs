@@ -51,7 +51,7 @@ namespace QuareLor.DO
 
         public void Inc(byte[] signature, byte[] password)
         {
-            ApplyOperationWithSignature(DOOperationType.Increment, signature, password);
+            ApplyOperationWithSignature(DOOperationType.Inc, signature, password);
         }
 
         public void Inc(byte[] signature, string password)
@@ -68,7 +68,7 @@ namespace QuareLor.DO
         {
             // The signed Unlimited sends UnlimitedPassword, which is a different operation code
             // from the unsigned Unlimited.
-            ApplyOperationWithSignature(DOOperationType.UnlimitedPassword, signature, password);
+            ApplyOperationWithSignature(DOOperationType.SignUnlimited, signature, password);
         }
 
         public void Unlimited(byte[] signature, string password)

@@ -58,7 +58,7 @@ namespace QuareLor.DO
 
         public void Inc(byte[] password)
         {
-            ApplyOperation(DOOperationType.Increment, password);
+            ApplyOperation(DOOperationType.Inc, password);
         }
 
         public void Inc(string password)
@@ -73,7 +73,7 @@ namespace QuareLor.DO
 
         public void Dec(byte[] password)
         {
-            ApplyOperation(DOOperationType.Decrement, password);
+            ApplyOperation(DOOperationType.Dec, password);
         }
 
         public void Dec(string password)

@@ -17,14 +17,7 @@ namespace QuareLor.DO
 		/// <summary>
 		/// 17 is 0x11, which is Unlimited (1) with the 0x10 bit set.
 		/// </summary>
-		SignUnlimited = 17,
-		Increment = Inc,
-		Decrement = Dec,
-		SetValue = Set,
-		AddValue = Inc,
-		SubtractValue = Dec,
-		SetUnlimited = Unlimited,
-		UnlimitedPassword = SignUnlimited
+		SignUnlimited = 17
 	};
 
     /// <summary>

@@ -42,8 +42,10 @@ namespace QuareLor.DO
                     throw new QuareLorException((DoErrors) ResourceData.GetInt(29));
                 baseDays = DateCodeConverter.ToDays(timestamp.Value);
             }
+            // An anchored date holds its end day in element 0 and its anchor day in element 1; the
+            // box's day must not be before the anchor, and the end day must not have come.
             else if(operand == 0)
-                ValidateDateCode(original[0], original[1], timestamp);
+                ValidateTimeRange(DateCodeConverter.FromDays(original[1]), DateCodeConverter.FromDays(original[0]), timestamp);
 
             // A zero operand on a date that is already anchored changes nothing and reports true.
             if(operand == 0 && baseDays == 0)
@@ -64,21 +66,21 @@ namespace QuareLor.DO
                     newvalue = 0;
             }
 
-            // Calls the base version directly, so the SetValue override below, with its guard and
+            // Calls the base version directly, so the Set override below, with its guard and
             // padding, is skipped for this internal write.
-            base.ApplyOperationWithTime(DOOperationType.SetValue, EncodeValue(newvalue), password, timestamp);
+            base.ApplyOperationWithTime(DOOperationType.Set, EncodeValue(newvalue), password, timestamp);
             return false;
         }
         
         protected override void ApplyOperationWithTime(DOOperationType methodId, byte[] operand, byte[] password, Lazy<DateTimeOffset> timestamp)
         {
-            if(methodId != DOOperationType.SetValue)
+            if(methodId != DOOperationType.Set)
             {
                 base.ApplyOperationWithTime(methodId, operand, password, timestamp);
                 return;
             }
 
-            // SetValue writes the date object after the guard check and pads the operand with a
+            // Set writes the date object after the guard check and pads the operand with a
             // zero block of ResourceData.GetInt(4) bytes, so a single-word operand reaches the
             // full record size.
             RequireBoxHandle();

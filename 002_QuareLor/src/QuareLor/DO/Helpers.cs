@@ -13,6 +13,11 @@ namespace App.CryptoboxService
         {
             return (int)(time.UtcDateTime.Date - Epoch.UtcDateTime).TotalDays;
         }
+
+        internal static DateTimeOffset FromDays(int days)
+        {
+            return Epoch.AddDays(days);
+        }
     }
 }
 

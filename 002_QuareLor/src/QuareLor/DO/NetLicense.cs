@@ -109,23 +109,23 @@ namespace QuareLor.DO
 
             switch (methodId)
             {
-                case DOOperationType.SetValue:
+                case DOOperationType.Set:
                     newAppLic = Get();
-                    // SetValue keeps the other rule fields and replaces only the count, without
+                    // Set keeps the other rule fields and replaces only the count, without
                     // CheckOperandValue.
                     newAppLic.LicensesCount = count;
                     break;
-                case DOOperationType.AddValue:
+                case DOOperationType.Inc:
                     newAppLic = ApplyNetLicenseChanges(count, true);
                     break;
-                case DOOperationType.SubtractValue:
+                case DOOperationType.Dec:
                     newAppLic = ApplyNetLicenseChanges(count, false);
                     break;
                 case DOOperationType.Clear:
                     // Clear sends an all-default rule.
                     newAppLic = default(AppLicensesRule);
                     break;
-                case DOOperationType.SetUnlimited:
+                case DOOperationType.Unlimited:
                     newAppLic = new AppLicensesRule { LicensesCount = ResourceData.GetInt(33) };
                     break;
                 default:

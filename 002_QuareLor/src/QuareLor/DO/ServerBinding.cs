@@ -9,8 +9,9 @@ namespace QuareLor.DO
         internal ServerBinding()
             : base(DOType.ServerBinding, ResourceData.GetInt(28)) { }
 
+        // A Crypto twin is numbered as the other Crypto objects are, so it never shares the plain one's state.
         protected ServerBinding(DOType type)
-            : base(type, ResourceData.GetInt(28)) { }
+            : base(type, 0x100 + (int) type) { }
 
         public BindingStatus GetStatus()
         {
@@ -27,7 +28,7 @@ namespace QuareLor.DO
         public void Activate(byte[] activation)
         {
             // Activation is sent as an Increment, with the data and a length argument of 1.
-            ApplyOperationRaw(DOOperationType.Increment, activation, 1, null);
+            ApplyOperationRaw(DOOperationType.Inc, activation, 1, null);
         }
 
         public byte[] GenerateActivation()

@@ -12,7 +12,8 @@ namespace QuareLor.DO
         /// </summary>
         internal ServerGeoLicense(): base((DOType) ResourceData.GetInt(39), ResourceData.GetInt(42)) { }
 
-        protected ServerGeoLicense(DOType type): base(type, ResourceData.GetInt(42)) { }
+        // A Crypto twin is numbered as the other Crypto objects are, so it never shares the plain one's state.
+        protected ServerGeoLicense(DOType type): base(type, 0x100 + (int) type) { }
 
         public void Set(GeoData geoData)
         {
