@@ -3,15 +3,17 @@
 // [payload: UTF-8 "Name=Value" lines][RSA PKCS#1 SHA-256 signature of the payload]; the validation key is
 // the RSA public key as <RSAKeyValue> XML. A code counts only if its signature verifies against that key;
 // then its fields (dates, limits, features, machine code, user data) are read and its limits kept, with
-// usage kept beside the stored code. Codes are stored in a file or in the registry (Microsoft.Win32.Registry).
+// usage kept beside the stored code. Codes are stored in a file or in the registry, through the same advapi32
+// calls as 003_App's RegistryNative (under Mono the stand-in stubs/advapi32, mapped in by this assembly's config).
 // No key pair is made anywhere, so no code verifies: Status tells why each is refused.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
-using Microsoft.Win32;
 
 namespace LogicNP.CryptoLicensing
 {
@@ -339,7 +341,7 @@ namespace LogicNP.CryptoLicensing
                 bool verified;
                 try
                 {
-                    verified = rsa.VerifyData(payload, "SHA256", signature);
+                    verified = signature.Length > 0 && rsa.VerifyData(payload, "SHA256", signature);
                 }
                 catch (CryptographicException)
                 {
@@ -427,10 +429,21 @@ namespace LogicNP.CryptoLicensing
                 return File.Exists(file) ? File.ReadAllBytes(file) : null;
             }
 
-            if (StorageMode == LicenseStorageMode.ToRegistry)
-                return Registry.GetValue(RegistryStoragePath, item, null) as byte[];
+            if (StorageMode != LicenseStorageMode.ToRegistry || OpenKey(false, out IntPtr key) != 0)
+                return null;
 
-            return null;
+            try
+            {
+                int size = 0;
+                if (RegQueryValueEx(key, item, IntPtr.Zero, out int type, null, ref size) != 0)
+                    return null;
+                byte[] data = new byte[size];
+                return RegQueryValueEx(key, item, IntPtr.Zero, out type, data, ref size) == 0 ? data : null;
+            }
+            finally
+            {
+                RegCloseKey(key);
+            }
         }
 
         private void Write(string item, byte[] data)
@@ -441,7 +454,16 @@ namespace LogicNP.CryptoLicensing
                 File.WriteAllBytes(FilePath(item), data);
             }
             else if (StorageMode == LicenseStorageMode.ToRegistry)
-                Registry.SetValue(RegistryStoragePath, item, data, RegistryValueKind.Binary);
+            {
+                int result = OpenKey(true, out IntPtr key);
+                if (result == 0)
+                {
+                    result = RegSetValueEx(key, item, 0, RegBinary, data, data.Length);
+                    RegCloseKey(key);
+                }
+                if (result != 0)
+                    throw new Win32Exception(result);
+            }
             else
                 throw new NotSupportedException("The stand-in stores codes in a file or in the registry only.");
         }
@@ -450,14 +472,41 @@ namespace LogicNP.CryptoLicensing
         {
             if (StorageMode == LicenseStorageMode.ToFile)
                 File.Delete(FilePath(item));
-            else if (StorageMode == LicenseStorageMode.ToRegistry)
+            else if (StorageMode == LicenseStorageMode.ToRegistry && OpenKey(false, out IntPtr key) == 0)
             {
-                int cut = RegistryStoragePath.IndexOf('\\');
-                RegistryKey root = RegistryStoragePath.StartsWith("HKEY_LOCAL_MACHINE") ? Registry.LocalMachine : Registry.CurrentUser;
-                using (RegistryKey key = root.OpenSubKey(RegistryStoragePath.Substring(cut + 1), true))
-                    key?.DeleteValue(item, false);
+                RegDeleteValue(key, item);
+                RegCloseKey(key);
             }
         }
+
+        /// <summary>Opens, or creates, the key at RegistryStoragePath under HKEY_LOCAL_MACHINE or HKEY_CURRENT_USER; returns the error code.</summary>
+        private int OpenKey(bool create, out IntPtr key)
+        {
+            IntPtr root = new IntPtr(RegistryStoragePath.StartsWith("HKEY_LOCAL_MACHINE") ? unchecked((int)0x80000002) : unchecked((int)0x80000001));
+            string path = RegistryStoragePath.Substring(RegistryStoragePath.IndexOf('\\') + 1);
+            return (create ? RegCreateKeyEx(root, path, 0, null, 0, KeyAllAccess, IntPtr.Zero, out key, out int disposition)
+                : RegOpenKeyEx(root, path, 0, KeyAllAccess, out key));
+        }
+
+        private const int KeyAllAccess = 0xF003F, RegBinary = 3;
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
+        private static extern int RegCreateKeyEx(IntPtr key, string subKey, int reserved, string keyClass, int options, int access, IntPtr security, out IntPtr result, out int disposition);
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
+        private static extern int RegOpenKeyEx(IntPtr key, string subKey, int options, int access, out IntPtr result);
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
+        private static extern int RegQueryValueEx(IntPtr key, string name, IntPtr reserved, out int type, byte[] data, ref int size);
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
+        private static extern int RegSetValueEx(IntPtr key, string name, int reserved, int type, byte[] data, int size);
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
+        private static extern int RegDeleteValue(IntPtr key, string name);
+
+        [DllImport("advapi32.dll")]
+        private static extern int RegCloseKey(IntPtr key);
 
         private string FilePath(string item) => item == "LicenseCode" ? FileStoragePath : FileStoragePath + "." + item;
     }

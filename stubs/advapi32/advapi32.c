@@ -1,11 +1,12 @@
 /*
  * Stand-in for the Windows registry calls of advapi32.dll that 003_App's RegistryNative declares and its
  * Handle class calls (RegOpenKeyEx, RegCreateKeyEx, RegDeleteKey, RegDeleteKeyEx, RegQueryValueEx,
- * RegSetValueEx, RegCloseKey), so the registry code runs under Mono. Keys are folders and values are
- * files under a root folder: $ADVAPI32_REGISTRY_ROOT, else $HOME/.advapi32-registry, else
- * /tmp/advapi32-registry. A value file is named "=" + value name ("=" alone is the default value) and
- * holds its 4-byte type followed by the data. There is one view (WOW64 view bits are ignored) and
- * names are case-sensitive. Built by 003_App/App.csproj with gcc; mapped in by App.dll.config.
+ * RegSetValueEx, RegCloseKey), and those of stubs/LogicNP.CryptoLicensing's registry storage (RegDeleteValue
+ * too), so the registry code runs under Mono. Keys are folders and values are files under a root folder:
+ * $ADVAPI32_REGISTRY_ROOT, else $HOME/.advapi32-registry, else /tmp/advapi32-registry. A value file is named
+ * "=" + value name ("=" alone is the default value) and holds its 4-byte type followed by the data. There is
+ * one view (WOW64 view bits are ignored) and names are case-sensitive. Built by 003_App/App.csproj with gcc;
+ * mapped in by App.dll.config and LogicNP.CryptoLicensing.dll.config.
  */
 #include <dirent.h>
 #include <errno.h>
@@ -169,4 +170,12 @@ int RegSetValueEx(intptr_t h, const char *name, int reserved, int type, const un
     if (cb > 0) fwrite(data, 1, (size_t)cb, f);
     fclose(f);
     return ERROR_SUCCESS;
+}
+
+int RegDeleteValue(intptr_t h, const char *name)
+{
+    char dir[4096], file[4096];
+    if (!key_dir(h, dir, sizeof dir)) return ERROR_INVALID_HANDLE;
+    value_file(file, sizeof file, dir, name);
+    return unlink(file) == 0 ? ERROR_SUCCESS : ERROR_FILE_NOT_FOUND;
 }

@@ -60,6 +60,17 @@ namespace Security.Tests.App
         }
 
         [Fact]
+        public void ACodeWithNoSignatureIsRefusedLikeAnyBadCode()
+        {
+            const string unsigned = "AAVJRD00Mg==";
+            var licence = new LicenseCodeObject(Licences.ValidationKey);
+
+            Assert.False(licence.Apply(unsigned));
+            Assert.Equal(LicenseStatus.SignatureInvalid, licence.Status);
+            Assert.Equal(LicenseStatus.SignatureInvalid, new LicenseCodeObject(Registry, 0, Licences.RegistryPath(), Licences.ValidationKey, unsigned).Status);
+        }
+
+        [Fact]
         public void ARefusedCodeStaysRefusedAfterAStatusReset()
         {
             var licence = new LicenseCodeObject(Licences.ValidationKey, Licences.Code());

@@ -49,27 +49,41 @@ namespace Security.Tests.App
         }
 
         [Fact]
-        public void TheLibraryStoresCodesInTheRegistryAndInFiles()
+        public void TheLibraryStoresCodesInFiles()
         {
-            string registryPath = Licences.RegistryPath(), filePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lic");
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lic");
+            var saved = new LicenseCodeObject(File, Default, path, Licences.ValidationKey, Licences.Code());
+            Assert.Equal(path, saved.StoragePath);
+            Assert.True(saved.Save());
 
-            foreach (var (mode, path) in new[] { (Registry, registryPath), (File, filePath) })
-            {
-                var saved = new LicenseCodeObject(mode, Default, path, Licences.ValidationKey, Licences.Code());
-                Assert.Equal(path, saved.StoragePath);
-                Assert.True(saved.Save());
+            var loaded = new LicenseCodeObject(File, Default, path, Licences.ValidationKey);
+            Assert.True(loaded.Load());
+            Assert.Equal(Licences.Code(), loaded.LicenseCode);
+            Assert.False(loaded.IsValid);
 
-                var loaded = new LicenseCodeObject(mode, Default, path, Licences.ValidationKey);
-                Assert.True(loaded.Load());
-                Assert.Equal(Licences.Code(), loaded.LicenseCode);
-                Assert.False(loaded.IsValid);
+            Assert.True(loaded.Remove());
+            Assert.False(loaded.Remove());
+            Assert.False(new LicenseCodeObject(File, Default, path, Licences.ValidationKey).Load());
+            Assert.False(System.IO.File.Exists(path));
+        }
 
-                Assert.True(loaded.Remove());
-                Assert.False(loaded.Remove());
-                Assert.False(new LicenseCodeObject(mode, Default, path, Licences.ValidationKey).Load());
-            }
+        [Fact]
+        public void TheLibraryStoresCodesInTheRegistryThatIsStoredReads()
+        {
+            string path = Licences.RegistryPath();
+            string value = Path.Combine(Licences.RegistryRoot, path.Replace('\\', '/'), "=LicenseCode");
+            var saved = new LicenseCodeObject(Registry, Default, path, Licences.ValidationKey, Licences.Code());
+            Assert.True(saved.Save());
+            Assert.True(saved.IsStored);
+            Assert.True(System.IO.File.Exists(value));
 
-            Assert.False(System.IO.File.Exists(filePath));
+            var loaded = new LicenseCodeObject(Registry, Default, path, Licences.ValidationKey);
+            Assert.True(loaded.Load());
+            Assert.Equal(Licences.Code(), loaded.LicenseCode);
+            Assert.True(loaded.Remove());
+            Assert.False(System.IO.File.Exists(value));
+            Assert.False(loaded.Remove());
+            Assert.False(loaded.Load());
         }
 
         [Fact]

@@ -54,8 +54,6 @@ namespace App.Core
         /// </summary>
         Wow64_32Key = 0x0100,
         Wow64_64Key = 0x0200,
-        Registry32 = Wow64_32Key,
-        Registry64 = Wow64_64Key,
     }
 
     internal enum Priority

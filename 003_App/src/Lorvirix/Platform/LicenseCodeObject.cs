@@ -559,9 +559,9 @@ namespace Lorvirix.Platform
 			}
 			else
 			{
-				HandleRegistry.OpenKey(path, Wow64View.Registry32).DeleteSubkeyTree(name, unchecked(false));
+				HandleRegistry.OpenKey(path, Wow64View.Wow64_32Key).DeleteSubkeyTree(name, unchecked(false));
 
-				HandleRegistry.OpenKey(path, Wow64View.Registry64).DeleteSubkeyTree(name, unchecked(false));
+				HandleRegistry.OpenKey(path, Wow64View.Wow64_64Key).DeleteSubkeyTree(name, unchecked(false));
 			}
 
 			// Always returns true; delete calls made with false do not throw when the key is
@@ -590,7 +590,7 @@ namespace Lorvirix.Platform
 			}
 			else
 			{
-				Handle key32 = HandleRegistry.OpenKey(path, Wow64View.Registry32);
+				Handle key32 = HandleRegistry.OpenKey(path, Wow64View.Wow64_32Key);
 				Handle subkey32 = key32.OpenSubkey(name, unchecked(true));
 
 				if (subkey32 == null)
@@ -598,7 +598,7 @@ namespace Lorvirix.Platform
 
 				bool saved32 = SaveCore(subkey32);
 
-				Handle key64 = HandleRegistry.OpenKey(path, Wow64View.Registry64);
+				Handle key64 = HandleRegistry.OpenKey(path, Wow64View.Wow64_64Key);
 				Handle subkey64 = key64.OpenSubkey(name, unchecked(true));
 
 				if (subkey64 == null)
