@@ -1,8 +1,4 @@
-using System;
 using System.Windows.Forms;
-using Opc.UaFx;
-using Opc.UaFx.Client;
-using OpcWatch;
 
 namespace Annotations
 {
@@ -31,37 +27,6 @@ namespace Annotations
 
             Controls.AddRange(new Control[] { txtAddress, numPort, button1, listBox, button2, label1 });
             Height = 132;
-        }
-
-        /// <summary>Lists the endpoints the server at the address and port offers; a failure shows its message.</summary>
-        private void button1_Click(object sender, EventArgs e)
-        {
-            listBox.Items.Clear();
-            endpoints.Clear();
-            label1.Text = string.Empty;
-            try {
-                foreach (var endpoint in OpcClient.DiscoverEndpoints(new UriBuilder("opc.tcp", txtAddress.Text, (int)numPort.Value).ToString())) {
-                    var item = endpoint.ToString();
-                    endpoints[item] = endpoint;
-                    listBox.Items.Add(item);
-                }
-                listBox.SelectedIndex = listBox.Items.Count - 1;
-            } catch (Exception ex) {
-                label1.Text = ex.Message;
-            }
-        }
-
-        /// <summary>Hands the chosen endpoint on as a project.</summary>
-        private void button2_Click(object sender, EventArgs e)
-        {
-            if (listBox.SelectedItem == null) {
-                return;
-            }
-            OpcEndpointDescription endpoint = endpoints[listBox.SelectedItem];
-            project.Uri = endpoint.EndpointUrl;
-            project.SecurityMode = (SecurityMode)endpoint.SecurityMode;
-            Discover?.Invoke(this, new DiscoveryEventArgs(project));
-            project = new WatchProject();
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Opc.UaFx;
+using Opc.UaFx.Client;
 using OpcWatch;
 
 namespace Annotations
@@ -62,6 +63,37 @@ namespace Annotations
 		/// Raised with the chosen project once discovery completes.
 		/// </summary>
 		public event EventHandler<DiscoveryEventArgs> Discover;
+
+		/// <summary>Lists the endpoints the server at the address and port offers; a failure shows its message.</summary>
+		private void button1_Click(object sender, EventArgs e)
+		{
+			listBox.Items.Clear();
+			endpoints.Clear();
+			label1.Text = string.Empty;
+			try {
+				foreach (var endpoint in OpcClient.DiscoverEndpoints(new UriBuilder("opc.tcp", txtAddress.Text, (int)numPort.Value).ToString())) {
+					var item = endpoint.ToString();
+					endpoints[item] = endpoint;
+					listBox.Items.Add(item);
+				}
+				listBox.SelectedIndex = listBox.Items.Count - 1;
+			} catch (Exception ex) {
+				label1.Text = ex.Message;
+			}
+		}
+
+		/// <summary>Hands the chosen endpoint on as a project.</summary>
+		private void button2_Click(object sender, EventArgs e)
+		{
+			if (listBox.SelectedItem == null) {
+				return;
+			}
+			OpcEndpointDescription endpoint = endpoints[listBox.SelectedItem];
+			project.Uri = endpoint.EndpointUrl;
+			project.SecurityMode = (SecurityMode)endpoint.SecurityMode;
+			Discover?.Invoke(this, new DiscoveryEventArgs(project));
+			project = new WatchProject();
+		}
 
 		protected override void Dispose(bool disposing)
 		{

@@ -1,7 +1,4 @@
-using System;
 using System.Drawing;
-using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 
 namespace Annotations
@@ -26,31 +23,6 @@ namespace Annotations
 
             Controls.Add(textBox);
             Controls.Add(toolStrip);
-        }
-
-        /// <summary>Shows the node's data (file content, else its history samples as lines) in its encoding.</summary>
-        private void UpdateView()
-        {
-            if (node == null) {
-                textBox.Text = string.Empty;
-                return;
-            }
-            foreach (EnumItem<StringEncoding> item in tsbCombo.Items) {
-                if (item.Value == node.FileViewMode) {
-                    tsbCombo.SelectedItem = item;
-                }
-            }
-            var data = node.FileData.Length > 0 ? node.FileData
-                : Encoding.UTF8.GetBytes(string.Join(Environment.NewLine, node.History.Select(h => $"{h.Timestamp:o} {h.Value}")));
-            textBox.Text = node.FileViewMode == StringEncoding.Hex ? BitConverter.ToString(data).Replace('-', ' ') : Encoding.UTF8.GetString(data);
-        }
-
-        private void tsbCombo_SelectedIndexChanged(object sender, EventArgs e)
-        {
-            if (node != null) {
-                node.FileViewMode = ((EnumItem<StringEncoding>)tsbCombo.SelectedItem).Value;
-                UpdateView();
-            }
         }
     }
 }

@@ -24,6 +24,9 @@ namespace Annotations
 		private DataGridViewTextBoxColumn dataGridViewTextBoxColumn3;
 		private Button button2;
 
+		/// <summary>Raised by the Read button: the handler fills the node's History, which the grid then lists.</summary>
+		public event EventHandler<NodeEventArgs> HistoryRequested;
+
 		/// <summary>
 		/// Defaults the date range to the last seven days ending now.
 		/// </summary>
@@ -51,6 +54,55 @@ namespace Annotations
 					node = value;
 					UpdateView();
 				}
+			}
+		}
+
+		private void checkBox1_CheckedChanged(object sender, EventArgs e)
+		{
+			if (node != null) node.UseHistoryStartDate = checkBox1.Checked;
+		}
+
+		private void dtFrom_ValueChanged(object sender, EventArgs e)
+		{
+			if (node != null) node.HistoryStartDate = dtFrom.Value;
+		}
+
+		private void checkBox2_CheckedChanged(object sender, EventArgs e)
+		{
+			if (node != null) node.UseHistoryEndDate = checkBox2.Checked;
+		}
+
+		private void dtTo_ValueChanged(object sender, EventArgs e)
+		{
+			if (node != null) node.HistoryEndDate = dtTo.Value;
+		}
+
+		private void nudLimit_ValueChanged(object sender, EventArgs e)
+		{
+			if (node != null) node.HistoryLimit = (int)nudLimit.Value;
+		}
+
+		private void button1_Click(object sender, EventArgs e)
+		{
+			HistoryRequested?.Invoke(this, new NodeEventArgs(node));
+			UpdateView();
+		}
+
+		/// <summary>Shows the node's history window, limit, switches and read samples; the filter only for a node with history.</summary>
+		private void UpdateView()
+		{
+			grpDate.Visible = node != null && node.HasHistory;
+			dataGridView.Rows.Clear();
+			if (node == null) {
+				return;
+			}
+			dtFrom.Value = node.HistoryStartDate;
+			dtTo.Value = node.HistoryEndDate;
+			checkBox1.Checked = node.UseHistoryStartDate;
+			checkBox2.Checked = node.UseHistoryEndDate;
+			nudLimit.Value = node.HistoryLimit;
+			foreach (var sample in node.History) {
+				dataGridView.Rows.Add(sample.Timestamp, sample.Value, sample.Status);
 			}
 		}
 

@@ -106,6 +106,74 @@ namespace Annotations
 			discovery.Discover += discovery_OnDiscover;
 		}
 
+		/// <summary>No settings are stored yet; attaches the tree's drawing of an unfocused selection.</summary>
+		private void LoadSettings()
+		{
+			treeView.DrawMode = TreeViewDrawMode.OwnerDrawText;
+			treeView.DrawNode += TreeNodeDrawing.DrawNodeHandler ?? (TreeNodeDrawing.DrawNodeHandler = TreeNodeDrawing.Instance.DrawNode);
+			historyFilter.HistoryRequested += historyFilter_HistoryRequested;
+			initialized = true;
+		}
+
+		/// <summary>Connects the chosen project, shows its nodes and starts watching them.</summary>
+		private void discovery_OnDiscover(object sender, DiscoveryEventArgs e)
+		{
+			var monitor = new ProjectMonitor(e.Project);
+			try {
+				monitor.Connect();
+			} catch (Exception ex) {
+				statusLabel.Text = ex.Message;
+				return;
+			}
+			lock (syncRoot) {
+				projects[e.Project] = monitor;
+				currentProject = new KeyValuePair<WatchProject, ProjectMonitor>(e.Project, monitor);
+			}
+			monitor.NodeChanged += (s, a) => BeginInvoke((Action)(() => {
+				propertyGrid.Refresh();
+				bsProject.ResetBindings(false);
+			}));
+			treeView.Nodes.Clear();
+			AddNodes(treeView.Nodes, e.Project.Nodes);
+			bsProject.DataSource = monitor.Watched;
+			statusLabel.Text = e.Project.Uri;
+			monitor.StartMonitoring();
+		}
+
+		private static void AddNodes(TreeNodeCollection into, List<WatchNode> nodes)
+		{
+			var sorted = new List<WatchNode>(nodes);
+			sorted.Sort(new NodeComparer());
+			foreach (var node in sorted) {
+				var item = into.Add(node.Name);
+				item.Tag = node;
+				item.ImageIndex = item.SelectedImageIndex = (int)node.Image.Tag;
+				AddNodes(item.Nodes, node.Nodes);
+			}
+		}
+
+		private void treeView_AfterSelect(object sender, TreeViewEventArgs e)
+		{
+			var node = (WatchNode)e.Node.Tag;
+			propertyGrid.SelectedObject = node;
+			history.Node = node;
+			historyFilter.Node = node;
+		}
+
+		private void historyFilter_HistoryRequested(object sender, NodeEventArgs e)
+		{
+			currentProject.Value?.ReadHistory(e.Node);
+			history.Node = null;
+			history.Node = e.Node;
+		}
+
+		private void toolStripButton11_Click(object sender, EventArgs e)
+		{
+			using (var about = new AboutForm()) {
+				about.ShowDialog(this);
+			}
+		}
+
 		protected event EventHandler<NodeEventArgs> NodeEvent;
 
 		/// <summary>

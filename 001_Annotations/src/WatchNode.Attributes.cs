@@ -13,6 +13,8 @@ namespace Annotations
         private void ReadAttributes()
         {
             description = Read(OpcAttribute.Description) as string;
+            // Set before the value, so the element nodes made from an array take the parent's status.
+            status = true;
             switch (Read(OpcAttribute.NodeClass) as OpcNodeClass?) {
                 case OpcNodeClass.Variable:
                     type = (VariantType)(int)Read(OpcAttribute.DataType);
@@ -34,7 +36,6 @@ namespace Annotations
                     type = VariantType.Object;
                     break;
             }
-            status = true;
         }
 
         private object Read(OpcAttribute attribute) => node.Attribute(attribute)?.Value.Value;

@@ -1,5 +1,6 @@
 // Stands in for the client side of the OPC UA client SDK that 001_Annotations uses: connects to stubs/OpcServer
-// over TCP with a line-based text protocol ('|'-separated fields, answers end with a "." line, errors start "ERR|").
+// over TCP with a line-based text protocol ('|'-separated fields, answers end with a "." line, errors start "ERR|";
+// values in OpcCodec's text form, in which no value holds a separator).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

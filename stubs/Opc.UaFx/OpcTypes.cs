@@ -89,7 +89,8 @@ namespace Opc.UaFx
         public override string ToString() => EndpointUrl + " [" + SecurityPolicy + "]";
     }
 
-    /// <summary>Text form of values on the wire: invariant scalars, base64 byte strings, ';'-joined arrays ("6[]").</summary>
+    /// <summary>Text form of values on the wire: invariant scalars, base64 byte strings, ';'-joined arrays ("6[]"), and text
+    /// with '%', '|', ';' and line breaks written as %25, %7C, %3B, %0D and %0A, so no value can split a line, record or array.</summary>
     internal static class OpcCodec
     {
         private static readonly Type[] Types = { null, typeof(bool), typeof(sbyte), typeof(byte), typeof(short), typeof(ushort),
@@ -111,7 +112,9 @@ namespace Opc.UaFx
                 return Convert.FromBase64String(text);
             }
             var clr = ClrType(code);
-            return clr == typeof(object) ? text : Convert.ChangeType(text, clr, CultureInfo.InvariantCulture);
+            return clr == typeof(object) || clr == typeof(string)
+                ? text.Replace("%0A", "\n").Replace("%0D", "\r").Replace("%3B", ";").Replace("%7C", "|").Replace("%25", "%")
+                : Convert.ChangeType(text, clr, CultureInfo.InvariantCulture);
         }
 
         internal static string Encode(object value)
@@ -121,6 +124,9 @@ namespace Opc.UaFx
             }
             if (value is Array array) {
                 return string.Join(";", array.Cast<object>().Select(Encode));
+            }
+            if (value is string text) {
+                return text.Replace("%", "%25").Replace("|", "%7C").Replace(";", "%3B").Replace("\r", "%0D").Replace("\n", "%0A");
             }
             if (value is DateTime time) {
                 return time.ToString("o", CultureInfo.InvariantCulture);

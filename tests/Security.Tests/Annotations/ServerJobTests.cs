@@ -124,6 +124,24 @@ namespace Security.Tests.Annotations
         }
 
         [Fact]
+        public void TextWithLineBreaksAndTheProtocolsSeparatorsReachesTheServerWhole()
+        {
+            var nodes = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            System.IO.File.WriteAllText(nodes, "Plant||Object|Plant|||||\nPlant.Mode|Plant|Variable|Mode|Operating mode|12|3|0|auto\n");
+            const string text = "first line\r\nsecond | line; 100%3B";
+            using (var server = new StandIn(nodes)) {
+                var form = server.Open();
+                var mode = (WatchNode)StandIn.Find(Ui.Get<TreeView>(form, "treeView").Nodes, "Mode").Tag;
+                TypeDescriptor.GetProperties(typeof(WatchNode))["Value"].SetValue(mode, text);
+                using (var client = new OpcClient(server.Url)) {
+                    client.Connect();
+                    Assert.Equal(text, client.ReadNode("Plant.Mode").Attribute(OpcAttribute.Value).Value.Value);
+                }
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void MonitorShowsServerChangesUntilStopped()
         {
             using (var server = new StandIn())

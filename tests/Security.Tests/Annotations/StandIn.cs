@@ -16,11 +16,12 @@ namespace Security.Tests.Annotations
         private readonly Process process;
         private readonly List<string> output = new List<string>();
 
-        internal StandIn()
+        /// <summary>Serves stubs/OpcServer's own nodes.txt, or the nodes file given.</summary>
+        internal StandIn(string nodes = null)
         {
             Port = FreePort();
             var exe = Path.Combine(Path.GetDirectoryName(typeof(StandIn).Assembly.Location), "../../../../../stubs/OpcServer/bin/Debug/net48/OpcServer.exe");
-            process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {Port}") { UseShellExecute = false, RedirectStandardOutput = true });
+            process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {Port}" + (nodes == null ? "" : $" \"{nodes}\"")) { UseShellExecute = false, RedirectStandardOutput = true });
             process.OutputDataReceived += (s, e) => { lock (output) { output.Add(e.Data); } };
             process.BeginOutputReadLine();
             Ui.Pump(() => Count("listening") > 0, 10000);

@@ -67,6 +67,14 @@ namespace Security.Tests.Annotations
         }
 
         [Fact]
+        public void ArrayElementsShowTheStatusOfTheirParent()
+        {
+            var node = Ui.Variable("Levels", 6, new[] { 10, 20, 30 }, OpcAccessLevel.CurrentReadOrWrite);
+            Assert.True(node.Status);
+            Assert.All(node.Nodes, element => Assert.True(element.Status));
+        }
+
+        [Fact]
         public void ValueIsRefusedWithoutWriteAccess()
         {
             var node = Ui.Variable("Serial", 12, "SN-1", OpcAccessLevel.CurrentRead | OpcAccessLevel.HistoryRead);
