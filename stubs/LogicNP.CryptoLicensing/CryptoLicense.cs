@@ -484,8 +484,8 @@ namespace LogicNP.CryptoLicensing
         {
             IntPtr root = new IntPtr(RegistryStoragePath.StartsWith("HKEY_LOCAL_MACHINE") ? unchecked((int)0x80000002) : unchecked((int)0x80000001));
             string path = RegistryStoragePath.Substring(RegistryStoragePath.IndexOf('\\') + 1);
-            return (create ? RegCreateKeyEx(root, path, 0, null, 0, KeyAllAccess, IntPtr.Zero, out key, out int disposition)
-                : RegOpenKeyEx(root, path, 0, KeyAllAccess, out key));
+            return create ? RegCreateKeyEx(root, path, 0, null, 0, KeyAllAccess, IntPtr.Zero, out key, out int disposition)
+                : RegOpenKeyEx(root, path, 0, KeyAllAccess, out key);
         }
 
         private const int KeyAllAccess = 0xF003F, RegBinary = 3;

@@ -66,7 +66,7 @@ namespace QuareLor.DO
 
         public void Unlimited(byte[] signature, [ReadOnlyArray] byte[] password)
         {
-            // The signed Unlimited sends UnlimitedPassword, which is a different operation code
+            // The signed Unlimited sends SignUnlimited, which is a different operation code
             // from the unsigned Unlimited.
             ApplyOperationWithSignature(DOOperationType.SignUnlimited, signature, password);
         }

@@ -83,7 +83,7 @@ namespace QuareLor.DO
 
         /// <summary>
         /// The Unlimited operation without a signature. The signed overloads in CDOBase send
-        /// UnlimitedPassword instead.
+        /// SignUnlimited instead.
         /// </summary>
         public void Unlimited()
         {
