@@ -268,12 +268,14 @@ namespace LogicNP.CryptoLicensing
             return true;
         }
 
-        /// <summary>Deletes the stored code and its usage; true when a code was stored.</summary>
+        /// <summary>Deletes the stored code and its usage, and in the registry their key; true when a code was stored.</summary>
         public virtual bool Remove()
         {
             bool stored = Read("LicenseCode") != null;
             Delete("LicenseCode");
             Delete("Usage");
+            if (StorageMode == LicenseStorageMode.ToRegistry)
+                RegDeleteKey(RootKey, SubKey);
             return stored;
         }
 
@@ -482,11 +484,13 @@ namespace LogicNP.CryptoLicensing
         /// <summary>Opens, or creates, the key at RegistryStoragePath under HKEY_LOCAL_MACHINE or HKEY_CURRENT_USER; returns the error code.</summary>
         private int OpenKey(bool create, out IntPtr key)
         {
-            IntPtr root = new IntPtr(RegistryStoragePath.StartsWith("HKEY_LOCAL_MACHINE") ? unchecked((int)0x80000002) : unchecked((int)0x80000001));
-            string path = RegistryStoragePath.Substring(RegistryStoragePath.IndexOf('\\') + 1);
-            return create ? RegCreateKeyEx(root, path, 0, null, 0, KeyAllAccess, IntPtr.Zero, out key, out int disposition)
-                : RegOpenKeyEx(root, path, 0, KeyAllAccess, out key);
+            return create ? RegCreateKeyEx(RootKey, SubKey, 0, null, 0, KeyAllAccess, IntPtr.Zero, out key, out int disposition)
+                : RegOpenKeyEx(RootKey, SubKey, 0, KeyAllAccess, out key);
         }
+
+        private IntPtr RootKey => new IntPtr(RegistryStoragePath.StartsWith("HKEY_LOCAL_MACHINE") ? unchecked((int)0x80000002) : unchecked((int)0x80000001));
+
+        private string SubKey => RegistryStoragePath.Substring(RegistryStoragePath.IndexOf('\\') + 1);
 
         private const int KeyAllAccess = 0xF003F, RegBinary = 3;
 
@@ -504,6 +508,9 @@ namespace LogicNP.CryptoLicensing
 
         [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
         private static extern int RegDeleteValue(IntPtr key, string name);
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
+        private static extern int RegDeleteKey(IntPtr key, string subKey);
 
         [DllImport("advapi32.dll")]
         private static extern int RegCloseKey(IntPtr key);

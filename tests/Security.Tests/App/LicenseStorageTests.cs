@@ -82,6 +82,7 @@ namespace Security.Tests.App
             Assert.Equal(Licences.Code(), loaded.LicenseCode);
             Assert.True(loaded.Remove());
             Assert.False(System.IO.File.Exists(value));
+            Assert.False(loaded.IsStored);
             Assert.False(loaded.Remove());
             Assert.False(loaded.Load());
         }
