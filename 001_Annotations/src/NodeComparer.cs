@@ -23,7 +23,7 @@ namespace Annotations
 			}
 			if (n2 == null)
 			{
-				return ConstantTable.pz(3340);
+				return -ConstantTable.pz(3340);
 			}
 			if ((int)InstanceHolder120.akp(n1) == ConstantTable.pz(3344))
 			{

@@ -13,9 +13,9 @@ namespace Annotations
 		{
 			nodes = list;
 		}
-		public WatchNode Node {
+		public List<WatchNode> Node {
 			get {
-				return Node;
+				return nodes;
 			}
 		}
 	}

@@ -12,7 +12,7 @@ namespace Annotations
             { 3236, 100 }, // CtrlHistoryFilter ctor: nudLimit.Value; free, equal to WatchNode's default limit (6076)
             { 3240, 0 },  // CtrlHistoryFilter ctor: grpDate.Visible flag; free, hidden until UpdateView shows it for a HasHistory node
             { 3336, 0 },  // NodeComparer: same reference, Compare(x, x) must be 0
-            { 3340, 0 },  // NodeComparer: one slot for n1 == null and n2 == null; only 0 keeps Compare(null, x) = -Compare(x, null)
+            { 3340, -1 }, // NodeComparer: Compare(null, x), negated for Compare(x, null); not 0, or null would equal every node (free: -1 or 1)
             { 3344, -2 }, { 3348, -2 }, { 3356, -2 }, { 3360, -2 }, // NodeComparer kind 1: the four tests must agree; free: Object
             { 3352, -1 }, // NodeComparer kind 1 first: opposite of 3364
             { 3364, 1 },  // NodeComparer kind 1 first: opposite of 3352

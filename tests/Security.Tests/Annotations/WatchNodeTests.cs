@@ -123,6 +123,13 @@ namespace Security.Tests.Annotations
         }
 
         [Fact]
+        public void NodeListEventArgsHandsItsListToTheSubscriber()
+        {
+            var list = new List<WatchNode> { Ui.Node("Plant", OpcNodeClass.Object) };
+            Assert.Same(list, new NodeListEventArgs(list).Node);
+        }
+
+        [Fact]
         public void GetAttributesYieldsAMembersAttributes()
         {
             var field = typeof(StringEncoding).GetField("Hex");
