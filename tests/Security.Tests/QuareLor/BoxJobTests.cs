@@ -37,6 +37,13 @@ namespace Security.Tests.QuareLor
             box.CheckBox();
             Assert.True(box.Close());
             box.Dispose();
+
+            // disposed at once, while a busy thread pool has not started the box's watcher yet
+            var busy = new ManualResetEventSlim();
+            for (int i = 0; i < 256; i++)
+                ThreadPool.QueueUserWorkItem(_ => busy.Wait());
+            new Thread(() => { Thread.Sleep(500); busy.Set(); }).Start();
+            Open("BOX1").Dispose();
         }
 
         [Fact]

@@ -68,8 +68,15 @@ namespace App.CryptoboxService {
         public void Complete()
         {
             // Blocks until the action ends and rethrows its exception unwrapped rather than as
-            // AggregateException.
-            task.GetAwaiter().GetResult();
+            // AggregateException. A task that Reset cancelled before its action started has
+            // nothing to wait for.
+            try
+            {
+                task.GetAwaiter().GetResult();
+            }
+            catch (System.Threading.Tasks.TaskCanceledException)
+            {
+            }
         }
     }
 }

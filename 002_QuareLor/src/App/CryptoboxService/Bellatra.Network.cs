@@ -35,6 +35,7 @@ namespace App.CryptoboxService
         private readonly Int32 timeout;
         
         private HashSet<Guid> seenServers;
+        private readonly object gate = new object();
         private UdpListener listener;
         #endregion field
 
@@ -62,7 +63,8 @@ namespace App.CryptoboxService
         {
             // The seen set is cleared before each scan so servers found earlier are reported
             // again.
-            this.seenServers.Clear();
+            lock (this.gate)
+                this.seenServers.Clear();
             // The scan runs on the thread pool and this method returns at once; results arrive
             // through ServerFound on the receiving thread.
             Task.Run(() => this.ScanNetworkAsync());
@@ -80,10 +82,15 @@ namespace App.CryptoboxService
             request.SetValue(stamp);
 
             var response = new BroadcastResponse<KeyBlob>(this.OnReceipt);
-            await this.listener.BroadcastAsync(request, response).ConfigureAwait(false);
-            await Task.Delay(this.timeout).ConfigureAwait(false);
-
-            this.IsScanning = false;
+            try
+            {
+                await this.listener.BroadcastAsync(request, response).ConfigureAwait(false);
+                await Task.Delay(this.timeout).ConfigureAwait(false);
+            }
+            finally
+            {
+                this.IsScanning = false;
+            }
         }
 
         private void OnReceipt(BroadcastResponse<KeyBlob>.Receipt receipt)
@@ -93,8 +100,12 @@ namespace App.CryptoboxService
             // The Guid constructor throws unless the data array holds exactly sixteen bytes.
             Guid g = new Guid(data);
             // Servers are deduplicated by the GUID built from the response data, so repeated
-            // answers from one server raise the event only once per scan.
-            if (this.seenServers.Add(g))
+            // answers from one server raise the event only once per scan. Answers arrive on several
+            // receive threads, and a new scan or Dispose may change the set meanwhile.
+            bool isNew;
+            lock (this.gate)
+                isNew = this.seenServers != null && this.seenServers.Add(g);
+            if (isNew)
             {
                 // The port reported is taken from the response flags and the box count from the
                 // response length.
@@ -139,7 +150,8 @@ namespace App.CryptoboxService
                 return;
 
             this.ServerFound = null;
-            this.seenServers = null;
+            lock (this.gate)
+                this.seenServers = null;
             this.listener.Dispose();
             this.listener = null;
         }

@@ -55,8 +55,10 @@ namespace App.CryptoboxService
                 {
                     case ServiceControllerStatus.Stopped:
                     case ServiceControllerStatus.StopPending:
-                        // A service that is still stopping is started too; the wait below covers
-                        // the time it needs to get to Running.
+                        // A service that is still stopping refuses a start, so it is first waited
+                        // for until it has stopped; the wait below covers the time it needs to get
+                        // to Running.
+                        serviceController.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, ResourceData.GetInt(2)));
                         serviceController.Start();
                         break;
                     case ServiceControllerStatus.Running:
@@ -104,6 +106,10 @@ namespace App.CryptoboxService
             RegistryKey found = root.OpenSubKey(keyPath);
             string imagePath = found.GetValue(StringLookup.cao(19103)).ToString();
             found.Close();
+            // A quoted image path (the form that may carry arguments after it) is read up to its
+            // closing quote.
+            if (imagePath.StartsWith("\""))
+                imagePath = imagePath.Substring(1, imagePath.IndexOf('"', 1) - 1);
             return Path.GetDirectoryName(imagePath);
         }
     }

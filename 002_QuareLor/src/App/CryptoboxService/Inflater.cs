@@ -411,12 +411,23 @@ namespace App.CryptoboxService
             }
 
             /// <summary>
-            /// Reads bypass the bit buffer, so this must only follow AlignToByte.
+            /// Reads bypass the bit buffer, so this must only follow AlignToByte. A stream may hand
+            /// out fewer bytes than asked, so it is read until count bytes have come; one that ends
+            /// first throws.
             /// </summary>
             internal void ReadBytes(byte[] data, int offset, int count)
             {
-                int read = this.stream.Read(data, offset, count);
-                this.position += read << 3;
+                while (count > 0)
+                {
+                    int read = this.stream.Read(data, offset, count);
+                    if (read <= 0)
+                    {
+                        throw new EndOfStreamException();
+                    }
+                    this.position += read << 3;
+                    offset += read;
+                    count -= read;
+                }
             }
         }
 

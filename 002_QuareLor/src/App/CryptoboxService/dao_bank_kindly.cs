@@ -123,7 +123,16 @@ namespace App.CryptoboxService {
             {
                 return;
             }
-            var data = client.EndReceive(result, ref point);
+            byte[] data = null;
+            try
+            {
+                data = client.EndReceive(result, ref point);
+            }
+            catch
+            {
+                // A socket error (such as a reset from a port that is not listening), or Dispose
+                // releasing the client meanwhile, loses this datagram only.
+            }
             LabelPair label = new LabelPair(point.Address.ToString());
             try
             {
@@ -134,8 +143,9 @@ namespace App.CryptoboxService {
             catch
             {
             }
-            // Checked again because Dispose may run while the datagram was being read.
-            if (cts.IsCancellationRequested)
+            // Checked again because Dispose may run while the datagram was being read; a failed
+            // read has no datagram to hand on.
+            if (cts.IsCancellationRequested || data == null)
             {
                 return;
             }
