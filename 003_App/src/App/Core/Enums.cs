@@ -13,7 +13,7 @@ namespace App.Core
         Users = -2147483645,
         PerformanceData = -2147483644,
         CurrentConfig = -2147483643,
-        PerformanceText = -2147483642,
+        PerformanceText = -2147483568,
     }
 
     [Flags]
