@@ -54,8 +54,8 @@ namespace Annotations
 			endpoints = new Dictionary<object, OpcEndpointDescription>();
 			project = new WatchProject();
 
-			txtAddress.Text = new Uri(InstanceHolder60.afy(project)).Host;
-			numPort.Value = new Uri(InstanceHolder60.afy(project)).Port;
+			txtAddress.Text = new Uri(project.Uri).Host;
+			numPort.Value = new Uri(project.Uri).Port;
 		}
 
 

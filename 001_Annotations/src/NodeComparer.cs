@@ -25,44 +25,44 @@ namespace Annotations
 			{
 				return -ConstantTable.pz(3340);
 			}
-			if ((int)InstanceHolder120.akp(n1) == ConstantTable.pz(3344))
+			if ((int)n1.Type == ConstantTable.pz(3344))
 			{
-				if ((int)InstanceHolder120.akp(n2) != ConstantTable.pz(3348))
+				if ((int)n2.Type != ConstantTable.pz(3348))
 				{
 					return ConstantTable.pz(3352);
 				}
 			}
-			if ((int)InstanceHolder120.akp(n1) != ConstantTable.pz(3356))
+			if ((int)n1.Type != ConstantTable.pz(3356))
 			{
-				if ((int)InstanceHolder120.akp(n2) == ConstantTable.pz(3360))
+				if ((int)n2.Type == ConstantTable.pz(3360))
 				{
 					return ConstantTable.pz(3364);
 				}
 			}
-			if ((int)InstanceHolder120.akp(n1) == ConstantTable.pz(3368))
+			if ((int)n1.Type == ConstantTable.pz(3368))
 			{
-				if ((int)InstanceHolder120.akp(n2) != ConstantTable.pz(3372))
+				if ((int)n2.Type != ConstantTable.pz(3372))
 				{
 					return ConstantTable.pz(3376);
 				}
 			}
-			if ((int)InstanceHolder120.akp(n1) != ConstantTable.pz(3380))
+			if ((int)n1.Type != ConstantTable.pz(3380))
 			{
-				if ((int)InstanceHolder120.akp(n2) == ConstantTable.pz(3384))
+				if ((int)n2.Type == ConstantTable.pz(3384))
 				{
 					return ConstantTable.pz(3388);
 				}
 			}
-			if ((int)InstanceHolder120.akp(n1) == ConstantTable.pz(3392))
+			if ((int)n1.Type == ConstantTable.pz(3392))
 			{
-				if ((int)InstanceHolder120.akp(n2) != ConstantTable.pz(3396))
+				if ((int)n2.Type != ConstantTable.pz(3396))
 				{
 					return ConstantTable.pz(3400);
 				}
 			}
-			if ((int)InstanceHolder120.akp(n1) != ConstantTable.pz(3404))
+			if ((int)n1.Type != ConstantTable.pz(3404))
 			{
-				if ((int)InstanceHolder120.akp(n2) == ConstantTable.pz(3408))
+				if ((int)n2.Type == ConstantTable.pz(3408))
 				{
 					return ConstantTable.pz(3412);
 				}

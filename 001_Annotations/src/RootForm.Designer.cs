@@ -32,8 +32,8 @@ namespace Annotations
             toolStripButton11.Click += toolStripButton11_Click;
             statusStrip.Items.Add(statusLabel);
             // Icons in the order of the Tags WatchNode.Image gives them (ConstantTable 5920-5960).
-            imageList.Images.AddRange(new[] { InstanceHolder137.alw(), InstanceHolder58.afu(), InstanceHolder105.ajk(),
-                InstanceHolder108.ajq(), InstanceHolder54.afm(), InstanceHolder98.aiw() });
+            imageList.Images.AddRange(new[] { Icons.Default(), Icons.Array(), Icons.Method(),
+                Icons.Object(), Icons.Source(), Icons.File() });
             treeView.ImageList = imageList;
             treeView.Dock = DockStyle.Fill;
             treeView.AfterSelect += treeView_AfterSelect;

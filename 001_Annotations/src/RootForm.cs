@@ -203,7 +203,7 @@ namespace Annotations
 		internal sealed class TreeNodeDrawing
 		{
 			public static DrawTreeNodeEventHandler DrawNodeHandler;
-			public static readonly TreeNodeDrawing Instance = InstanceHolder21.acx();
+			public static readonly TreeNodeDrawing Instance = new TreeNodeDrawing();
 
 			public TreeNodeDrawing()
 			{

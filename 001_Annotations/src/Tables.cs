@@ -24,14 +24,14 @@ namespace Annotations
             { 3412, 1 },  // NodeComparer kind 3 first: opposite of 3400
             { 5920, 0 },  // WatchNode.Image: Tag of the default icon (no server node); free, equal to 5960; RootForm image index
             { 5924, 1 },  // WatchNode.Image: Tag of the array icon; free, distinct; RootForm image index
-            { 5928, -1 }, // WatchNode.Image: kind of icon 105; free, one of the four negative kinds: Method
-            { 5932, 2 },  // WatchNode.Image: Tag of icon 105; free, distinct
-            { 5936, -2 }, // WatchNode.Image: kind of icon 108; free: Object
-            { 5940, 3 },  // WatchNode.Image: Tag of icon 108; free, distinct
-            { 5944, -3 }, // WatchNode.Image: kind of icon 54; free: Source
-            { 5948, 4 },  // WatchNode.Image: Tag of icon 54; free, distinct
-            { 5952, -4 }, // WatchNode.Image: kind of icon 98; free: File
-            { 5956, 5 },  // WatchNode.Image: Tag of icon 98; free, distinct
+            { 5928, -1 }, // WatchNode.Image: kind of the Method icon; free, one of the four negative kinds: Method
+            { 5932, 2 },  // WatchNode.Image: Tag of the Method icon; free, distinct
+            { 5936, -2 }, // WatchNode.Image: kind of the Object icon; free: Object
+            { 5940, 3 },  // WatchNode.Image: Tag of the Object icon; free, distinct
+            { 5944, -3 }, // WatchNode.Image: kind of the Source icon; free: Source
+            { 5948, 4 },  // WatchNode.Image: Tag of the Source icon; free, distinct
+            { 5952, -4 }, // WatchNode.Image: kind of the File icon; free: File
+            { 5956, 5 },  // WatchNode.Image: Tag of the File icon; free, distinct
             { 5960, 0 },  // WatchNode.Image: Tag of the default icon for unmatched kinds; equal to 5920 (same icon)
             { 5964, 15 }, // WatchNode.Value: the type whose byte[] reads as UTF-8 text; ByteString is the only byte[] built-in type
             { 5968, 2 },  // WatchNode.Value setter: writable access level CurrentWrite (OPC UA bit 2)

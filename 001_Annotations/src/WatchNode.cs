@@ -184,28 +184,28 @@ namespace Annotations
 			get {
 				Image image;
 				if (node == null) {
-					image = InstanceHolder137.alw();
+					image = Icons.Default();
 					image.Tag = ConstantTable.pz(5920);
 					return image;
 				}
 				// Array values take precedence over the node kind when choosing the icon.
 				if (value != null && value is Array && !(value is byte[])) {
-					image = InstanceHolder58.afu();
+					image = Icons.Array();
 					image.Tag = ConstantTable.pz(5924);
-				} else if ((int)InstanceHolder120.akq(this) == ConstantTable.pz(5928)) {
-					image = InstanceHolder105.ajk();
+				} else if ((int)Type == ConstantTable.pz(5928)) {
+					image = Icons.Method();
 					image.Tag = ConstantTable.pz(5932);
-				} else if ((int)InstanceHolder120.akq(this) == ConstantTable.pz(5936)) {
-					image = InstanceHolder108.ajq();
+				} else if ((int)Type == ConstantTable.pz(5936)) {
+					image = Icons.Object();
 					image.Tag = ConstantTable.pz(5940);
-				} else if ((int)InstanceHolder120.akq(this) == ConstantTable.pz(5944)) {
-					image = InstanceHolder54.afm();
+				} else if ((int)Type == ConstantTable.pz(5944)) {
+					image = Icons.Source();
 					image.Tag = ConstantTable.pz(5948);
-				} else if ((int)InstanceHolder120.akq(this) == ConstantTable.pz(5952)) {
-					image = InstanceHolder98.aiw();
+				} else if ((int)Type == ConstantTable.pz(5952)) {
+					image = Icons.File();
 					image.Tag = ConstantTable.pz(5956);
 				} else {
-					image = InstanceHolder137.alw();
+					image = Icons.Default();
 					image.Tag = ConstantTable.pz(5960);
 				}
 				return image;
@@ -309,8 +309,8 @@ namespace Annotations
 				// Reference comparison, so boxed equal values still count as a change.
 				if (this.value != value) {
 					// Writes are only allowed for the two accepted kinds; any other kind throws.
-					if ((int)InstanceHolder99.aiz(this) != ConstantTable.pz(5968)) {
-						if ((int)InstanceHolder99.aiz(this) != ConstantTable.pz(5972)) {
+					if ((int)AccessLevel != ConstantTable.pz(5968)) {
+						if ((int)AccessLevel != ConstantTable.pz(5972)) {
 							throw new Exception(StringTable.qd(10352));
 						}
 					}
@@ -336,9 +336,9 @@ namespace Annotations
 						return;
 					}
 					// Children are created only once; existing children are not rebuilt, they take the new elements.
-					if (InstanceHolder118.akm(this).Count != 0) {
-						for (int i = 0; i < InstanceHolder118.akm(this).Count && i < ((Array)value).Length; i++) {
-							InstanceHolder126.alb(InstanceHolder118.akm(this)[i], ((Array)value).GetValue(i));
+					if (Nodes.Count != 0) {
+						for (int i = 0; i < Nodes.Count && i < ((Array)value).Length; i++) {
+							Nodes[i].ValueSave = ((Array)value).GetValue(i);
 						}
 						return;
 					}
@@ -350,17 +350,17 @@ namespace Annotations
 							indexes = new SortedList<int, int>();
 						}
 						var child = new WatchNode(this, index) {
-							name = string.Concat(InstanceHolder22.adb(this), StringTable.qd(10385), index, StringTable.qd(10390)),
+							name = string.Concat(Name, StringTable.qd(10385), index, StringTable.qd(10390)),
 							node = node,
 							type = type
 						};
 						index += ConstantTable.pz(5996);
-						InstanceHolder71.agv(child, InstanceHolder65.agi(this));
+						child.Status = Status;
 						// Each element inherits the array's description and access level.
 						child.description = description;
 						child.accessLevel = accessLevel;
-						InstanceHolder126.alb(child, item);
-						InstanceHolder118.akm(this).Add(child);
+						child.ValueSave = item;
+						Nodes.Add(child);
 					}
 				}
 			}
@@ -407,7 +407,7 @@ namespace Annotations
 
 		public override string ToString()
 		{
-			return InstanceHolder22.adb(this);
+			return Name;
 		}
 	}
 }

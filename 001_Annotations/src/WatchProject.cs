@@ -114,7 +114,7 @@ namespace OpcWatch
             foreach (var node in Watched) {
                 var value = client.ReadNode(node.Node.NodeId).Attribute(OpcAttribute.Value).Value.Value;
                 if (!StructuralComparisons.StructuralEqualityComparer.Equals(node.RawValue, value)) {
-                    InstanceHolder126.alb(node, value);
+                    node.ValueSave = value;
                     NodeChanged?.Invoke(this, new NodeEventArgs(node));
                 }
             }
