@@ -30,9 +30,9 @@ namespace Annotations
 		public AboutForm()
 		{
 			InitializeComponent();
-			Text =  string.Format(StringTable.qd(397), AssemblyTitle);
+			Text =  string.Format(StringTable.GetString(397), AssemblyTitle);
 			labelProductName.Text = AssemblyProduct;
-			labelVersion.Text = string.Format(StringTable.qd(416), AssemblyVersion);
+			labelVersion.Text = string.Format(StringTable.GetString(416), AssemblyVersion);
 			labelCopyright.Text = AssemblyCopyright;
 			labelCompanyName.Text = AssemblyCompany;
 			textBoxDescription.Text = AssemblyDescription;

@@ -30,7 +30,7 @@ namespace Annotations
 			foreach (EnumItem<StringEncoding> value in enums) {
 				tsbCombo.Items.Add(value);
 			}
-			tsbCombo.SelectedItem = enums[ConstantTable.pz(2320)];
+			tsbCombo.SelectedItem = enums[ConstantTable.GetInt(2320)];
 		}
 
 

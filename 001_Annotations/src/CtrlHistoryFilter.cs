@@ -39,9 +39,9 @@ namespace Annotations
 			dtFrom.Value = now.Subtract(TimeSpan.FromDays(7.0));
 			dtTo.Value = now;
 
-			nudLimit.Value = new decimal(ConstantTable.pz(3236));
+			nudLimit.Value = new decimal(ConstantTable.GetInt(3236));
 			// Visibility of the date group is driven by a table value, treated as a flag.
-			grpDate.Visible = ConstantTable.pz(3240) != 0;
+			grpDate.Visible = ConstantTable.GetInt(3240) != 0;
 		}
 
 		public WatchNode Node {

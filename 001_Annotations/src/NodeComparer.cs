@@ -15,56 +15,56 @@ namespace Annotations
 			// Identical references, including two nulls, are handled before any null check.
 			if ((object)n1 == (object)n2)
 			{
-				return ConstantTable.pz(3336);
+				return ConstantTable.GetInt(3336);
 			}
 			if (n1 == null)
 			{
-				return ConstantTable.pz(3340);
+				return ConstantTable.GetInt(3340);
 			}
 			if (n2 == null)
 			{
-				return -ConstantTable.pz(3340);
+				return -ConstantTable.GetInt(3340);
 			}
-			if ((int)n1.Type == ConstantTable.pz(3344))
+			if ((int)n1.Type == ConstantTable.GetInt(3344))
 			{
-				if ((int)n2.Type != ConstantTable.pz(3348))
+				if ((int)n2.Type != ConstantTable.GetInt(3348))
 				{
-					return ConstantTable.pz(3352);
+					return ConstantTable.GetInt(3352);
 				}
 			}
-			if ((int)n1.Type != ConstantTable.pz(3356))
+			if ((int)n1.Type != ConstantTable.GetInt(3356))
 			{
-				if ((int)n2.Type == ConstantTable.pz(3360))
+				if ((int)n2.Type == ConstantTable.GetInt(3360))
 				{
-					return ConstantTable.pz(3364);
+					return ConstantTable.GetInt(3364);
 				}
 			}
-			if ((int)n1.Type == ConstantTable.pz(3368))
+			if ((int)n1.Type == ConstantTable.GetInt(3368))
 			{
-				if ((int)n2.Type != ConstantTable.pz(3372))
+				if ((int)n2.Type != ConstantTable.GetInt(3372))
 				{
-					return ConstantTable.pz(3376);
+					return ConstantTable.GetInt(3376);
 				}
 			}
-			if ((int)n1.Type != ConstantTable.pz(3380))
+			if ((int)n1.Type != ConstantTable.GetInt(3380))
 			{
-				if ((int)n2.Type == ConstantTable.pz(3384))
+				if ((int)n2.Type == ConstantTable.GetInt(3384))
 				{
-					return ConstantTable.pz(3388);
+					return ConstantTable.GetInt(3388);
 				}
 			}
-			if ((int)n1.Type == ConstantTable.pz(3392))
+			if ((int)n1.Type == ConstantTable.GetInt(3392))
 			{
-				if ((int)n2.Type != ConstantTable.pz(3396))
+				if ((int)n2.Type != ConstantTable.GetInt(3396))
 				{
-					return ConstantTable.pz(3400);
+					return ConstantTable.GetInt(3400);
 				}
 			}
-			if ((int)n1.Type != ConstantTable.pz(3404))
+			if ((int)n1.Type != ConstantTable.GetInt(3404))
 			{
-				if ((int)n2.Type == ConstantTable.pz(3408))
+				if ((int)n2.Type == ConstantTable.GetInt(3408))
 				{
-					return ConstantTable.pz(3412);
+					return ConstantTable.GetInt(3412);
 				}
 			}
 			// Culture-sensitive string comparison as the final tie-break.

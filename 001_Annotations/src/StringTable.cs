@@ -16,7 +16,7 @@ namespace Annotations
 				var raw = Convert.FromBase64String(b64);
 				var resName = System.Text.Encoding.UTF8.GetString(raw, 0, raw.Length);
 				var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resName);
-				Data = ResourceDecoder.tl(97L, stream);
+				Data = ResourceDecoder.Decode(97L, stream);
 			}
 		}
 	}

@@ -5,7 +5,7 @@ namespace Annotations
 {
     internal sealed partial class ConstantTable
     {
-        // The table's resource is not decoded (ResourceDecoder.tl), so each value the code reads comes from here: one
+        // The table's resource is not decoded (ResourceDecoder.Decode), so each value the code reads comes from here: one
         // line each, with the caller whose logic proves it; "free" marks a value the logic leaves open.
         private static readonly Dictionary<int, int> Values = new Dictionary<int, int> {
             { 2320, 0 },  // CtrlHistory ctor: enums[i] of the 2 encodings; 0 = Text, as WatchNode.FileViewMode starts (free: 0 or 1)
@@ -46,19 +46,19 @@ namespace Annotations
             { 6552, 1 },  // AttributeEnumerators.GetAttributes<T>: loop step
         };
 
-        internal static int pz(int offset) => Values[offset];
+        internal static int GetInt(int offset) => Values[offset];
     }
 
     internal sealed partial class StringTable
     {
         /// <summary>Hidden strings stay hidden: a distinct placeholder per id.</summary>
-        internal static string qd(int offset) => "#" + offset;
+        internal static string GetString(int offset) => "#" + offset;
     }
 
     internal static class ResourceDecoder
     {
         /// <summary>Decodes nothing: the stream's bytes unchanged, or none where the resource is missing.</summary>
-        internal static byte[] tl(long key, Stream stream)
+        internal static byte[] Decode(long key, Stream stream)
         {
             if (stream == null) {
                 return new byte[0];

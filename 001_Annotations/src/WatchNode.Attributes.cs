@@ -43,7 +43,7 @@ namespace Annotations
         /// <summary>Converts an entered value to the node's type; text for a byte string becomes its UTF-8 bytes.</summary>
         private object ConvertValue(object value)
         {
-            if ((int)type == ConstantTable.pz(5964)) {
+            if ((int)type == ConstantTable.GetInt(5964)) {
                 return value as byte[] ?? System.Text.Encoding.UTF8.GetBytes(Convert.ToString(value));
             }
             var clrType = (int)type > 0 && (int)type < ClrTypes.Length ? ClrTypes[(int)type] : null;

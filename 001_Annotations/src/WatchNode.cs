@@ -39,7 +39,7 @@ namespace Annotations
             var now = DateTime.Now;
 			historyStartDate = now.Subtract(TimeSpan.FromDays(7.0));
 			historyEndDate = now;
-			historyLimit = ConstantTable.pz(6076);
+			historyLimit = ConstantTable.GetInt(6076);
 			fileData = new byte[0];
 			history = new List<OpcHistoryValue>();
 			nodes = new List<WatchNode>();
@@ -88,7 +88,7 @@ namespace Annotations
 			description = argument.Description;
 			type = (VariantType)argument.DataType;
 			value = argument.DefaultValue;
-			status = ConstantTable.pz(6088) != 0;
+			status = ConstantTable.GetInt(6088) != 0;
 		}
 
 		[Browsable(false)]
@@ -185,28 +185,28 @@ namespace Annotations
 				Image image;
 				if (node == null) {
 					image = Icons.Default();
-					image.Tag = ConstantTable.pz(5920);
+					image.Tag = ConstantTable.GetInt(5920);
 					return image;
 				}
 				// Array values take precedence over the node kind when choosing the icon.
 				if (value != null && value is Array && !(value is byte[])) {
 					image = Icons.Array();
-					image.Tag = ConstantTable.pz(5924);
-				} else if ((int)Type == ConstantTable.pz(5928)) {
+					image.Tag = ConstantTable.GetInt(5924);
+				} else if ((int)Type == ConstantTable.GetInt(5928)) {
 					image = Icons.Method();
-					image.Tag = ConstantTable.pz(5932);
-				} else if ((int)Type == ConstantTable.pz(5936)) {
+					image.Tag = ConstantTable.GetInt(5932);
+				} else if ((int)Type == ConstantTable.GetInt(5936)) {
 					image = Icons.Object();
-					image.Tag = ConstantTable.pz(5940);
-				} else if ((int)Type == ConstantTable.pz(5944)) {
+					image.Tag = ConstantTable.GetInt(5940);
+				} else if ((int)Type == ConstantTable.GetInt(5944)) {
 					image = Icons.Source();
-					image.Tag = ConstantTable.pz(5948);
-				} else if ((int)Type == ConstantTable.pz(5952)) {
+					image.Tag = ConstantTable.GetInt(5948);
+				} else if ((int)Type == ConstantTable.GetInt(5952)) {
 					image = Icons.File();
-					image.Tag = ConstantTable.pz(5956);
+					image.Tag = ConstantTable.GetInt(5956);
 				} else {
 					image = Icons.Default();
-					image.Tag = ConstantTable.pz(5960);
+					image.Tag = ConstantTable.GetInt(5960);
 				}
 				return image;
 			}
@@ -220,7 +220,7 @@ namespace Annotations
 			set {
 				if (!string.Equals(name, value, StringComparison.Ordinal)) {
 					name = value;
-					OnPropertyChanged(StringTable.qd(7254));
+					OnPropertyChanged(StringTable.GetString(7254));
 				}
 			}
 		}
@@ -240,7 +240,7 @@ namespace Annotations
 			set {
 				if (type != value) {
 					type = value;
-					OnPropertyChanged(StringTable.qd(7581));
+					OnPropertyChanged(StringTable.GetString(7581));
 				}
 			}
 		}
@@ -253,7 +253,7 @@ namespace Annotations
 			set {
 				if (status != value) {
 					status = value;
-					OnPropertyChanged(StringTable.qd(10228));
+					OnPropertyChanged(StringTable.GetString(10228));
 				}
 			}
 		}
@@ -266,7 +266,7 @@ namespace Annotations
 			set {
 				if (!string.Equals(statusDescription, value)) {
 					statusDescription = value;
-					OnPropertyChanged(StringTable.qd(10193));
+					OnPropertyChanged(StringTable.GetString(10193));
 				}
 			}
 		}
@@ -296,7 +296,7 @@ namespace Annotations
 			get {
 				// For this one type the raw bytes are shown as UTF-8 text; a missing byte array
 				// reads as an empty string.
-				if ((int)type == ConstantTable.pz(5964)) {
+				if ((int)type == ConstantTable.GetInt(5964)) {
 					var raw = this.value as byte[];
 					if (raw == null) {
 						return string.Empty;
@@ -309,13 +309,13 @@ namespace Annotations
 				// Reference comparison, so boxed equal values still count as a change.
 				if (this.value != value) {
 					// Writes are only allowed for the two accepted kinds; any other kind throws.
-					if ((int)AccessLevel != ConstantTable.pz(5968)) {
-						if ((int)AccessLevel != ConstantTable.pz(5972)) {
-							throw new Exception(StringTable.qd(10352));
+					if ((int)AccessLevel != ConstantTable.GetInt(5968)) {
+						if ((int)AccessLevel != ConstantTable.GetInt(5972)) {
+							throw new Exception(StringTable.GetString(10352));
 						}
 					}
 					this.value = ConvertValue(value);
-					OnPropertyChanged(StringTable.qd(5109));
+					OnPropertyChanged(StringTable.GetString(5109));
 				}
 			}
 		}
@@ -342,7 +342,7 @@ namespace Annotations
 						}
 						return;
 					}
-					int index = ConstantTable.pz(5976);
+					int index = ConstantTable.GetInt(5976);
 					foreach (object item in (Array)value) {
 						// The index list is created lazily so element constructors can append to
 						// it.
@@ -350,11 +350,11 @@ namespace Annotations
 							indexes = new SortedList<int, int>();
 						}
 						var child = new WatchNode(this, index) {
-							name = string.Concat(Name, StringTable.qd(10385), index, StringTable.qd(10390)),
+							name = string.Concat(Name, StringTable.GetString(10385), index, StringTable.GetString(10390)),
 							node = node,
 							type = type
 						};
-						index += ConstantTable.pz(5996);
+						index += ConstantTable.GetInt(5996);
 						child.Status = Status;
 						// Each element inherits the array's description and access level.
 						child.description = description;
@@ -400,7 +400,7 @@ namespace Annotations
 			set {
 				if ((int)accessLevel != (int)value) {
 					accessLevel = value;
-					OnPropertyChanged(StringTable.qd(9847));
+					OnPropertyChanged(StringTable.GetString(9847));
 				}
 			}
 		}

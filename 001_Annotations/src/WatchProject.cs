@@ -104,7 +104,7 @@ namespace OpcWatch
         private void Write(object sender, PropertyChangedEventArgs e)
         {
             var node = (WatchNode)sender;
-            if (e.PropertyName == StringTable.qd(5109) && node.Node != null) {
+            if (e.PropertyName == StringTable.GetString(5109) && node.Node != null) {
                 client.WriteNode(node.Node.NodeId, node.Indexes == null ? "" : string.Join(",", node.Indexes.Values), node.RawValue);
             }
         }

@@ -4,8 +4,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Annotations;
 using OpcWatch;
-using m = Annotations.ConstantTable;
-using o = Annotations.StringTable;
 
 namespace Annotations
 {
@@ -19,10 +17,10 @@ namespace Annotations
 		{
 			if (provider == null)
 			{
-				throw new ArgumentNullException(o.qd(5535));
+				throw new ArgumentNullException(StringTable.GetString(5535));
 			}
 			object[] attributes = provider.GetCustomAttributes(inherit);
-			for (int i = m.pz(6488); i < attributes.Length; i += m.pz(6504))
+			for (int i = ConstantTable.GetInt(6488); i < attributes.Length; i += ConstantTable.GetInt(6504))
 			{
 				// GetCustomAttributes returns object[], so each entry is cast back to Attribute.
 				Attribute attribute = (Attribute)attributes[i];
@@ -34,12 +32,12 @@ namespace Annotations
 		{
 			if (provider == null)
 			{
-				throw new ArgumentNullException(o.qd(5535));
+				throw new ArgumentNullException(StringTable.GetString(5535));
 			}
 			// Passing typeof(T) lets the provider filter by type, so the cast to T below relies on
 			// that filter.
 			object[] attributes = provider.GetCustomAttributes(typeof(T), inherit);
-			for (int i = m.pz(6536); i < attributes.Length; i += m.pz(6552))
+			for (int i = ConstantTable.GetInt(6536); i < attributes.Length; i += ConstantTable.GetInt(6552))
 			{
 				T attribute = (T)((object)attributes[i]);
 				yield return attribute;

@@ -109,7 +109,7 @@ namespace Security.Tests.Annotations
                 TypeDescriptor.GetProperties(typeof(WatchNode))["Value"].SetValue(Node("Setpoint"), "23.5");
                 Node("Label").Value = "Tank south";
                 Node("Levels").Nodes[1].Value = "99";
-                Assert.Equal(StringTable.qd(10352), Assert.Throws<Exception>(() => Node("Serial").Value = "SN-1").Message);
+                Assert.Equal(StringTable.GetString(10352), Assert.Throws<Exception>(() => Node("Serial").Value = "SN-1").Message);
                 form.Close();
 
                 using (var client = new OpcClient(server.Url)) {

@@ -58,7 +58,7 @@ namespace Security.Tests.Annotations
             Assert.Equal(1, node.Image.Tag); // the array icon
             Assert.Equal(3, node.Nodes.Count);
             var second = node.Nodes[1];
-            Assert.Equal("Levels" + StringTable.qd(10385) + 1 + StringTable.qd(10390), second.Name);
+            Assert.Equal("Levels" + StringTable.GetString(10385) + 1 + StringTable.GetString(10390), second.Name);
             Assert.Equal(new[] { 1 }, second.Indexes.Values);
             Assert.Equal(20, second.RawValue);
             Assert.Same(node.Node, second.Node);
@@ -78,7 +78,7 @@ namespace Security.Tests.Annotations
         public void ValueIsRefusedWithoutWriteAccess()
         {
             var node = Ui.Variable("Serial", 12, "SN-1", OpcAccessLevel.CurrentRead | OpcAccessLevel.HistoryRead);
-            Assert.Equal(StringTable.qd(10352), Assert.Throws<Exception>(() => node.Value = "SN-2").Message);
+            Assert.Equal(StringTable.GetString(10352), Assert.Throws<Exception>(() => node.Value = "SN-2").Message);
             Assert.Equal("SN-1", node.Value);
         }
 
@@ -92,7 +92,7 @@ namespace Security.Tests.Annotations
             node.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             TypeDescriptor.GetProperties(node)["Value"].SetValue(node, entered);
             Assert.Equal(expected, node.RawValue);
-            Assert.Equal(new[] { StringTable.qd(5109) }, changed);
+            Assert.Equal(new[] { StringTable.GetString(5109) }, changed);
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace Security.Tests.Annotations
             var assembly = typeof(RootForm).Assembly;
             Assert.Equal(new[] {
                 assembly.GetCustomAttribute<AssemblyProductAttribute>().Product,
-                StringTable.qd(416), // the version format is a hidden string: its placeholder stands
+                StringTable.GetString(416), // the version format is a hidden string: its placeholder stands
                 assembly.GetCustomAttribute<AssemblyCopyrightAttribute>().Copyright,
                 assembly.GetCustomAttribute<AssemblyCompanyAttribute>().Company,
                 assembly.GetCustomAttribute<AssemblyDescriptionAttribute>().Description }, shown);
