@@ -43,7 +43,7 @@ namespace Annotations
 				return node;
 			}
 			set {
-				if ((object)node != (object)value) {
+				if (node != value) {
 					node = value;
 					UpdateView();
 				}

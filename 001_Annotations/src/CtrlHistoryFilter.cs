@@ -50,7 +50,7 @@ namespace Annotations
 			}
 			// Reference comparison: only a different instance triggers UpdateView.
 			set {
-				if ((object)node != (object)value) {
+				if (node != value) {
 					node = value;
 					UpdateView();
 				}

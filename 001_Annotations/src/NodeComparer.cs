@@ -13,7 +13,7 @@ namespace Annotations
 		public int Compare(WatchNode n1, WatchNode n2)
 		{
 			// Identical references, including two nulls, are handled before any null check.
-			if ((object)n1 == (object)n2)
+			if (n1 == n2)
 			{
 				return ConstantTable.GetInt(3336);
 			}

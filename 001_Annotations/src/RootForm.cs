@@ -217,7 +217,7 @@ namespace Annotations
 			{
 				if (!e.Node.TreeView.Focused)
 				{
-					if ((object)e.Node == (object)e.Node.TreeView.SelectedNode)
+					if (e.Node == e.Node.TreeView.SelectedNode)
 					{
 						// Falls back to the tree's font when the node has none of its own.
 						Font nodeFont = e.Node.NodeFont;
@@ -225,14 +225,13 @@ namespace Annotations
 						{
 							nodeFont = e.Node.TreeView.Font;
 						}
-						Font font = nodeFont;
 						// Very low alpha gives a faint grey tint over the row.
 						SolidBrush solidBrush = new SolidBrush(Color.FromArgb(16, 96, 96, 96));
 						e.Graphics.FillRectangle(solidBrush, e.Bounds);
 						// The brush is disposed immediately to free the GDI handle.
 						solidBrush.Dispose();
 						ControlPaint.DrawFocusRectangle(e.Graphics, e.Bounds, SystemColors.HighlightText, SystemColors.Highlight);
-						TextRenderer.DrawText(e.Graphics, e.Node.Text, font, e.Bounds, Color.Black, TextFormatFlags.GlyphOverhangPadding);
+						TextRenderer.DrawText(e.Graphics, e.Node.Text, nodeFont, e.Bounds, Color.Black, TextFormatFlags.GlyphOverhangPadding);
 						return;
 					}
 				}

@@ -398,7 +398,7 @@ namespace Annotations
 				return accessLevel;
 			}
 			set {
-				if ((int)accessLevel != (int)value) {
+				if (accessLevel != value) {
 					accessLevel = value;
 					OnPropertyChanged(StringTable.GetString(9847));
 				}

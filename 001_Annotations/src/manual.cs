@@ -23,8 +23,7 @@ namespace Annotations
 			for (int i = ConstantTable.GetInt(6488); i < attributes.Length; i += ConstantTable.GetInt(6504))
 			{
 				// GetCustomAttributes returns object[], so each entry is cast back to Attribute.
-				Attribute attribute = (Attribute)attributes[i];
-				yield return attribute;
+				yield return (Attribute)attributes[i];
 			}
 		}
 
@@ -39,8 +38,7 @@ namespace Annotations
 			object[] attributes = provider.GetCustomAttributes(typeof(T), inherit);
 			for (int i = ConstantTable.GetInt(6536); i < attributes.Length; i += ConstantTable.GetInt(6552))
 			{
-				T attribute = (T)((object)attributes[i]);
-				yield return attribute;
+				yield return (T)attributes[i];
 			}
 		}
 	}
