@@ -13,7 +13,7 @@ namespace Annotations
 		{
 			nodes = list;
 		}
-		public List<WatchNode> Node {
+		public List<WatchNode> Nodes {
 			get {
 				return nodes;
 			}

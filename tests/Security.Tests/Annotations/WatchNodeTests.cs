@@ -126,7 +126,7 @@ namespace Security.Tests.Annotations
         public void NodeListEventArgsHandsItsListToTheSubscriber()
         {
             var list = new List<WatchNode> { Ui.Node("Plant", OpcNodeClass.Object) };
-            Assert.Same(list, new NodeListEventArgs(list).Node);
+            Assert.Same(list, new NodeListEventArgs(list).Nodes);
         }
 
         [Fact]
