@@ -40,7 +40,7 @@ namespace App.CryptoboxService {
                     // Cancel comes before disposing the client so the pending receive callback
                     // sees the flag and returns instead of touching a disposed socket.
                     cts.Cancel();
-                    ((IDisposable)client).Dispose();
+                    client.Dispose();
                     client = null;
                     cts.Dispose();
                 }

@@ -180,7 +180,7 @@ namespace QuareLor.DO
         internal void SetChildObjects(DataPartition childObjects)
         {
             ChildObjects = childObjects;
-            MaxValue = ((IEnumerable<IDataObject>) childObjects).Count() + 1;
+            MaxValue = childObjects.Count() + 1;
         }
 
         /// <summary>
