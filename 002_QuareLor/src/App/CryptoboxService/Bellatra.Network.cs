@@ -128,8 +128,7 @@ namespace App.CryptoboxService
         {
             // The old listener is disposed before the new one is created so the port can be bound
             // again.
-            var _listener = this.listener;
-            _listener.Dispose();
+            this.listener.Dispose();
 
             this.listener = new UdpListener(this.scanPort, this.timeout);
         }

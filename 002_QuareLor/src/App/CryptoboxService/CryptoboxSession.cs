@@ -55,8 +55,7 @@ namespace App.CryptoboxService {
                 return;
             // A null source means there was never a watcher or it was already torn down, so a
             // second Dispose does nothing more.
-            CancellationTokenSource local_0 = this.cts;
-            if (local_0 == null)
+            if (this.cts == null)
                 return;
             InstanceHolder060.CancelSource(this.cts);
             // Waiting for the task before clearing the fields keeps EvtNotify from reading
@@ -80,10 +79,9 @@ namespace App.CryptoboxService {
         /// </summary>
         private bool PrivateClose(bool dispose)
         {
-            CancellationTokenSource local_0 = this.cts;
             // This guard keeps the watcher from being released twice when Close is followed by
             // Dispose.
-            if (local_0 == null || this.cts.IsCancellationRequested)
+            if (this.cts == null || this.cts.IsCancellationRequested)
                 return ResourceData.GetInt(1) != 0;
             bool local_3 = ResourceData.GetInt(1) != 0;
             try
