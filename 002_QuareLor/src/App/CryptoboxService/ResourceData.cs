@@ -4,10 +4,9 @@ using System.IO;
 namespace App.CryptoboxService
 {
     /// <summary>
-    /// The part's number and string lookups. The original tables are hidden and stay so: numbers are
-    /// the values that the callers' own logic proves (or a free choice, said so), strings are the
-    /// neutral placeholder "#" + id, and the one string a run needs as an address comes from the
-    /// plain settings file QuareLor.settings beside the assembly.
+    /// The part's number and string lookups. Numbers come from the table below, each with the caller
+    /// whose logic needs that value (or marked free); a string is the neutral placeholder "#" + id
+    /// unless the plain settings file QuareLor.settings beside the assembly sets that id.
     /// </summary>
     internal static class ResourceData
     {

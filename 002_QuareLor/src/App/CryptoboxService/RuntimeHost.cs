@@ -22,8 +22,8 @@ namespace App.CryptoboxService
     internal class RuntimeHost : CryptoboxManagerBase, INetworkCBManager
     {
         /// <summary>
-        /// Port used when none is given (a URI without port gives -1): a free choice, matched by the
-        /// stand-in server's default.
+        /// Port used when none is given (a URI without port gives -1); the stand-in server listens on
+        /// it by default.
         /// </summary>
         internal const int DefaultPort = 47011;
 
