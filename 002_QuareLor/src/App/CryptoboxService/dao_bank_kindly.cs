@@ -152,7 +152,11 @@ namespace App.CryptoboxService {
             SingletonHolder129.eqr(state, data, label);
         }
     }
-    class MarkerAttribute : Attribute { }
+    /// <summary>
+    /// Windows.Foundation.Metadata.DefaultOverloadAttribute, which the .NET Framework reference
+    /// assemblies do not hold: among overloads of one arity, it marks the one Windows Runtime callers get.
+    /// </summary>
+    class DefaultOverloadAttribute : Attribute { }
     class LabelPair
     {
         internal readonly string Name;

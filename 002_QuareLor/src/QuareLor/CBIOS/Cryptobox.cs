@@ -36,7 +36,7 @@ namespace QuareLor.CBIOS
         /// <param name="size">Number of bytes for reading</param>
         /// <param name="password">Password for the reading</param>
         /// <returns>Return array of readed data</returns>
-        [MarkerAttribute]
+        [DefaultOverload]
         byte[] ReadRAM(RAMType ram, int offset, int size, [ReadOnlyArray] byte[] password);
         
         /// <summary>
@@ -50,7 +50,7 @@ namespace QuareLor.CBIOS
         /// <param name="ram">Memory region for writing (Ram1 – main memory, Ram2, Ram3 – extended memory)</param>
         /// <param name="data">Array of bytes for writing</param>
         /// <param name="offset">Start address from which perform writing</param>
-        [MarkerAttribute]
+        [DefaultOverload]
         void WriteRAM(RAMType ram, [ReadOnlyArray] byte[] data, int offset);
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace QuareLor.CBIOS
         /// <param name="data">Array of bytes for writing</param>
         /// <param name="offset">Start offset from which perform writing</param>
         /// <param name="password">Password for the writing</param>
-        [MarkerAttribute]
+        [DefaultOverload]
         void WriteRAM(RAMType ram, [ReadOnlyArray] byte[] data, int offset, [ReadOnlyArray] byte[] password);
         
         /// <summary>
@@ -75,7 +75,7 @@ namespace QuareLor.CBIOS
         /// </summary>
         /// <param name="type">Type of login. Admin or user.</param>
         /// <param name="password">binary type password.</param>
-        [MarkerAttribute]
+        [DefaultOverload]
         void Login(CryptoboxLoginType type, [ReadOnlyArray] byte[] password);
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace QuareLor.CBIOS
         /// <param name="type">Type of login. Admin or user</param>
         /// <param name="oldPassword">Old password binary type</param>
         /// <param name="newPassword">New password binary type</param>
-        [MarkerAttribute]
+        [DefaultOverload]
         void SetPassword(CryptoboxLoginType type, [ReadOnlyArray] byte[] oldPassword, [ReadOnlyArray] byte[] newPassword);
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace QuareLor.CBIOS
         ///         and for 30 minutes of application inactivity from other machines
         /// </param>
         /// <param name="password">binary type password.</param>
-        [MarkerAttribute]
+        [DefaultOverload]
         void SetAppLicenses(AppLicensesRule ruleAppLic, [ReadOnlyArray] byte[] password);
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace QuareLor.CBIOS
         /// </summary>
         /// <param name="key">Key parameters</param>
         /// <param name="password">Password of binary data</param>
-        [MarkerAttribute]
+        [DefaultOverload]
         void SetPrivateKey(IRijndaelCryptKey key, [ReadOnlyArray] byte[] password);
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace QuareLor.CBIOS
         /// <param name="data">Data for encripting</param>
         /// <param name="password">Password for access to private key</param>
         /// <returns>Encrypted data</returns>
-        [MarkerAttribute]
+        [DefaultOverload]
         byte[] RSAEncryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, [ReadOnlyArray] byte[] password);
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace QuareLor.CBIOS
         /// <param name="type">Decrypting method</param>
         /// <param name="data">Data for decrypting</param>
         /// <returns>Decrypted data</returns>
-        [MarkerAttribute]
+        [DefaultOverload]
         byte[] RSADecryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, [ReadOnlyArray] byte[] password);
 
         /// <summary>

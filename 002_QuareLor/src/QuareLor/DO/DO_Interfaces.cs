@@ -36,7 +36,7 @@ namespace QuareLor.DO
         /// </summary>
         void Clear();
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Clear([ReadOnlyArray] byte[] password);
 
         void Clear(string password);
@@ -49,7 +49,7 @@ namespace QuareLor.DO
         /// </summary>
         void Unlimited();
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Unlimited([ReadOnlyArray] byte[] password);
 
         void Unlimited(string password);
@@ -71,12 +71,12 @@ namespace QuareLor.DO
         /// </summary>
         TimeSpan TimeLeft { get; }
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set(DateTimeOffset expirationTime, [ReadOnlyArray] byte[] password);
 
         void Set(DateTimeOffset expirationTime, string password);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         DateTimeOffset Get([ReadOnlyArray] byte[] password);
 
         DateTimeOffset Get(string password);
@@ -86,7 +86,7 @@ namespace QuareLor.DO
         /// </summary>
         void Inc(TimeSpan time);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Inc(TimeSpan time, [ReadOnlyArray] byte[] password);
 
         void Inc(TimeSpan time, string password);
@@ -96,7 +96,7 @@ namespace QuareLor.DO
         /// </summary>
         void Dec(TimeSpan time);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Dec(TimeSpan time, [ReadOnlyArray] byte[] password);
 
         void Dec(TimeSpan time, string password);
@@ -111,7 +111,7 @@ namespace QuareLor.DO
         /// </summary>
         void Unlimited([ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Unlimited([ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Unlimited([ReadOnlyArray] byte[] signature, string password);
@@ -125,7 +125,7 @@ namespace QuareLor.DO
         /// </summary>
         void Inc([ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Inc([ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Inc([ReadOnlyArray] byte[] signature, string password);
@@ -135,7 +135,7 @@ namespace QuareLor.DO
     {
         void Inc();
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Inc([ReadOnlyArray] byte[] password);
 
         void Inc(string password);
@@ -145,7 +145,7 @@ namespace QuareLor.DO
     {
         void Dec();
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Dec([ReadOnlyArray] byte[] password);
 
         void Dec(string password);
@@ -155,7 +155,7 @@ namespace QuareLor.DO
     {
         void Verify();
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Verify([ReadOnlyArray] byte[] password);
 
         void Verify(string password);
@@ -176,12 +176,12 @@ namespace QuareLor.DO
 
         void Set(DateTimeOffset expirationTime, [ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set(DateTimeOffset expirationTime, [ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Set(DateTimeOffset expirationTime, [ReadOnlyArray] byte[] signature, string password);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         DateTimeOffset Get([ReadOnlyArray] byte[] password);
 
         DateTimeOffset Get(string password);
@@ -192,7 +192,7 @@ namespace QuareLor.DO
         /// </summary>
         void Inc(TimeSpan time, [ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Inc(TimeSpan time, [ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Inc(TimeSpan time, [ReadOnlyArray] byte[] signature, string password);
@@ -202,7 +202,7 @@ namespace QuareLor.DO
         /// </summary>
         void Dec(TimeSpan time);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Dec(TimeSpan time, [ReadOnlyArray] byte[] password);
 
         void Dec(TimeSpan time, string password);
@@ -216,26 +216,26 @@ namespace QuareLor.DO
 
         void Set(Int32 value, [ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set(Int32 value, [ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Set(Int32 value, [ReadOnlyArray] byte[] signature, string password);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         Int32 Get([ReadOnlyArray] byte[] password);
 
         Int32 Get(string password);
 
         void Inc(Int32 value, [ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Inc(Int32 value, [ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Inc(Int32 value, [ReadOnlyArray] byte[] signature, string password);
 
         void Dec(Int32 value);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Dec(Int32 value, [ReadOnlyArray] byte[] password);
 
         void Dec(Int32 value, string password);
@@ -248,7 +248,7 @@ namespace QuareLor.DO
     {
         void Verify(Int32 value);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Verify(Int32 value, [ReadOnlyArray] byte[] password);
 
         void Verify(Int32 value, string password);
@@ -261,26 +261,26 @@ namespace QuareLor.DO
     {
         Int32 Value { get; set; }
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set(Int32 value, [ReadOnlyArray] byte[] password);
 
         void Set(Int32 value, string password);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         Int32 Get([ReadOnlyArray] byte[] password);
 
         Int32 Get(string password);
 
         void Inc(Int32 value);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Inc(Int32 value, [ReadOnlyArray] byte[] password);
 
         void Inc(Int32 value, string password);
 
         void Dec(Int32 value);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Dec(Int32 value, [ReadOnlyArray] byte[] password);
 
         void Dec(Int32 value, string password);
@@ -291,7 +291,7 @@ namespace QuareLor.DO
     /// </summary>
     public interface INetLicense : IDOIntPartialBase, IDOPartialBase, IDataObject, IDOClearable, IDOUnlimitable, IDOIncrementable, IDODecrementable
     {
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set(AppLicensesRule ruleAppLic, [ReadOnlyArray] byte[] adminPassword);
 
         void Set(AppLicensesRule ruleAppLic, string adminPassword);
@@ -303,7 +303,7 @@ namespace QuareLor.DO
     {
         void Verify(Int32 value);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Verify(Int32 value, [ReadOnlyArray] byte[] password);
 
         void Verify(Int32 value, string password);
@@ -315,7 +315,7 @@ namespace QuareLor.DO
     {
         void Set([ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set([ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Set([ReadOnlyArray] byte[] signature, string password);
@@ -325,7 +325,7 @@ namespace QuareLor.DO
     {
         void Set();
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set([ReadOnlyArray] byte[] password);
 
         void Set(string password);
@@ -337,14 +337,14 @@ namespace QuareLor.DO
     {
         void Set(string value, [ReadOnlyArray] byte[] signature);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set(string value, [ReadOnlyArray] byte[] signature, [ReadOnlyArray] byte[] password);
 
         void Set(string value, [ReadOnlyArray] byte[] signature, string password);
 
         void Verify(string value);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Verify(string value, [ReadOnlyArray] byte[] password);
 
         void Verify(string value, string password);
@@ -354,14 +354,14 @@ namespace QuareLor.DO
     {
         void Set(string value);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set(string value, [ReadOnlyArray] byte[] password);
 
         void Set(string value, string password);
 
         void Verify(string value);
         
-        [MarkerAttribute]
+        [DefaultOverload]
         void Verify(string value, [ReadOnlyArray] byte[] password);
 
         void Verify(string value, string password);
@@ -380,7 +380,7 @@ namespace QuareLor.DO
 
         void Set([ReadOnlyArray] byte[] data, Int32 offset);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Set([ReadOnlyArray] byte[] data, Int32 offset, [ReadOnlyArray] byte[] password);
 
         void Set([ReadOnlyArray] byte[] data, Int32 offset, string password);
@@ -395,7 +395,7 @@ namespace QuareLor.DO
         /// </summary>
         byte[] Get(Int32 size, Int32 offset);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         byte[] Get(Int32 size, Int32 offset, [ReadOnlyArray] byte[] password);
 
         byte[] Get(Int32 size, Int32 offset, string password);
@@ -500,7 +500,7 @@ namespace QuareLor.DO
         /// </summary>
         byte[] Create(Int32 boxName, IBellatraRsaKey rsaKeyPair);
 
-        [MarkerAttribute]
+        [DefaultOverload]
         [return: ReturnValueName("Value")]
         byte[] Create(object value, Int32 boxName, RSAParameters rsaKeyPair);
 

@@ -24,7 +24,7 @@ namespace QuareLor.Network
 
         bool IsConnected { get; }
 
-        [MarkerAttribute]
+        [DefaultOverload]
         void Connect(string server, int port);
         
         /// <summary>
