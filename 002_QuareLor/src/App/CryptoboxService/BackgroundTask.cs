@@ -18,14 +18,13 @@ namespace App.CryptoboxService {
             GC.SuppressFinalize(this);
         }
         /// <summary>
-        /// Passing false still calls esw but keeps the token source and task alive.
+        /// Passing false still cancels the token (Reset) but keeps the token source and task alive.
         /// </summary>
         protected virtual void ReleaseResources(bool what)
         {
             if (tokenSource != null)
             {
-                BackgroundTask rm = this;
-                SingletonHolder157.esw(rm);
+                Reset();
                 if (what != false)
                 {
                     tokenSource.Dispose();

@@ -17,47 +17,47 @@ namespace App.CryptoboxService
 
         public CbuScRsaKeyInfo GetKeyInfoRSA(int keyIndex)
         {
-            return InstanceHolder103.GetKeyInfoRsa(InstanceHolder021.GetHost(this), this, keyIndex);
+            return Owner.GetRsaKeyInfo(this, keyIndex);
         }
 
         public void SetKeyRSA(int keyIndex, ICbuScRsaKey rsaKeyPair, CbuScRsaKeyInfo rsaKeyInfo)
         {
-            InstanceHolder104.SetKeyRsa(InstanceHolder021.GetHost(this), this, keyIndex, rsaKeyPair, rsaKeyInfo);
+            Owner.SetRsaKey(this, keyIndex, rsaKeyPair, rsaKeyInfo);
         }
 
         public void SetKeyInfoRSA(int keyIndex, CbuScRsaKeyInfo rsaKeyInfo)
         {
-            InstanceHolder105.SetKeyInfoRsa(InstanceHolder021.GetHost(this), this, keyIndex, rsaKeyInfo);
+            Owner.SetRsaKeyInfo(this, keyIndex, rsaKeyInfo);
         }
 
         public byte[] EncryptRSA(int keyIndex, CbuScRsaKeyMode mode, byte[] data)
         {
-            return InstanceHolder106.EncryptRsa(InstanceHolder021.GetHost(this), this, keyIndex, mode, data);
+            return Owner.ExportRsaKey(this, keyIndex, mode, data);
         }
 
         public byte[] DecryptRSA(int keyIndex, CbuScRsaKeyMode mode, byte[] data)
         {
-            return InstanceHolder107.DecryptRsa(InstanceHolder021.GetHost(this), this, keyIndex, mode, data);
+            return Owner.ImportRsaKey(this, keyIndex, mode, data);
         }
 
         public void SetKeyAES(int keyIndex, byte[] aesKey, CbuScAesKeyInfo aesKeyInfo)
         {
-            InstanceHolder108.SetKeyAes(InstanceHolder021.GetHost(this), this, keyIndex, aesKey, aesKeyInfo);
+            Owner.SetAesKey(this, keyIndex, aesKey, aesKeyInfo);
         }
 
         public void SetKeyInfoAES(int keyIndex, CbuScAesKeyInfo aesKeyInfo)
         {
-            InstanceHolder109.SetKeyInfoAes(InstanceHolder021.GetHost(this), this, keyIndex, aesKeyInfo);
+            Owner.SetAesKeyInfo(this, keyIndex, aesKeyInfo);
         }
 
         public CbuScAesKeyInfo GetKeyInfoAES(int keyIndex)
         {
-            return InstanceHolder110.GetKeyInfoAes(InstanceHolder021.GetHost(this), this, keyIndex);
+            return Owner.GetAesKeyInfo(this, keyIndex);
         }
 
         public byte[] CryptAES(int keyIndex, CbuScAesKeyMode mode, byte[] IV, byte[] data)
         {
-            return InstanceHolder111.CryptAes(InstanceHolder021.GetHost(this), this, keyIndex, mode, IV, data);
+            return Owner.ComputeAesKey(this, keyIndex, mode, data, IV);
         }
     }
 }

@@ -21,22 +21,22 @@ namespace App.CryptoboxService
         /// Created with the instance and set to null once disposed, so code reading it must allow
         /// for null after Dispose.
         /// </summary>
-        protected internal System.Threading.CancellationTokenSource CancelSource = InstanceHolder054.cjl();
+        protected internal System.Threading.CancellationTokenSource CancelSource = new System.Threading.CancellationTokenSource();
 
         public void Dispose()
         {
-            InstanceHolder112.cnx(this, ResourceData.GetInt(1) != 0);
-            InstanceHolder058.cjt(this);
+            Dispose(ResourceData.GetInt(1) != 0);
+            GC.SuppressFinalize(this);
         }
 
-        protected internal virtual void Dispose(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             // The null check makes a second Dispose a no-op, because the source is cleared on the
             // first pass.
             if (CancelSource != null)
             {
-                InstanceHolder064.ckf(CancelSource);
-                InstanceHolder060.cjx(CancelSource);
+                CancelSource.Cancel();
+                CancelSource.Dispose();
                 CancelSource = null;
                 // Dropping the handler list releases subscribers, so no event is raised after
                 // disposal.
@@ -93,7 +93,7 @@ namespace App.CryptoboxService
 
         public virtual QuareLor.CBIOS.ICryptobox OpenByIndex(int boxIndex, int appID)
         {
-            return InstanceHolder113.cnz(this, boxIndex, appID, null);
+            return OpenCryptobox(boxIndex, appID, null);
         }
 
         /// <summary>
@@ -102,37 +102,37 @@ namespace App.CryptoboxService
         /// </summary>
         public QuareLor.CBIOS.ICryptobox OpenByIndex(int boxIndex)
         {
-            return InstanceHolder039.cih(this, boxIndex, ResourceData.GetInt(0));
+            return OpenByIndex(boxIndex, ResourceData.GetInt(0));
         }
 
         public virtual QuareLor.CBIOS.ICryptobox OpenByName(int boxName, int appID)
         {
-            return InstanceHolder114.cob(this, boxName, appID, null);
+            return OpenCryptoboxWithSession(boxName, appID, null);
         }
 
         public QuareLor.CBIOS.ICryptobox OpenByName(int boxName)
         {
-            return InstanceHolder115.cod(this, boxName, ResourceData.GetInt(0));
+            return OpenByName(boxName, ResourceData.GetInt(0));
         }
 
         /// <summary>
         /// Picks the session type from the box type reported for the handle. Only CbuSc and Cbu
         /// boxes are supported; any other type throws, with the type in the message.
         /// </summary>
-        protected internal QuareLor.CBIOS.ICryptobox OpenCryptobox(int boxId, int appId, object handle)
+        protected QuareLor.CBIOS.ICryptobox OpenCryptobox(int boxId, int appId, object handle)
         {
             QuareLor.CBIOS.BoxType boxType = default(QuareLor.CBIOS.BoxType);
-            BoxInfo info = InstanceHolder116.cof(this, handle);
-            boxType = InstanceHolder117.coh(info);
+            BoxInfo info = new BoxInfo(this, handle);
+            boxType = info.BoxType;
             switch (boxType)
             {
                 case QuareLor.CBIOS.BoxType.CbuSc:
-                    return InstanceHolder118.coj(info, boxId, appId);
+                    return new CbuScCryptoboxSession(info, boxId, appId);
                 case QuareLor.CBIOS.BoxType.Cbu:
-                    return InstanceHolder119.col(info, boxId, appId);
+                    return new CryptoboxSession(info, boxId, appId);
                 default:
                     {
-                        throw InstanceHolder102.cnd(InstanceHolder120.con(StringLookup.cao(19297), (object)InstanceHolder117.coh(info)));
+                        throw new InvalidOperationException(string.Format(StringLookup.cao(19297), info.BoxType));
                     }
             }
         }
@@ -143,7 +143,7 @@ namespace App.CryptoboxService
         /// </summary>
         protected internal QuareLor.CBIOS.ICryptobox OpenCryptoboxWithSession(int boxId, int appId, object handle)
         {
-            return InstanceHolder113.cnz(this, -1, appId, handle);
+            return OpenCryptobox(-1, appId, handle);
         }
 
         internal abstract void ResetBox(CryptoboxSession session);
@@ -225,7 +225,7 @@ namespace App.CryptoboxService
                 {
                     expected = current;
                     System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo> previous = expected;
-                    current = System.Threading.Interlocked.CompareExchange<System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>>(ref cryptoboxEvent, (System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>)InstanceHolder121.cop(previous, value), expected);
+                    current = System.Threading.Interlocked.CompareExchange<System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>>(ref cryptoboxEvent, (System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>)System.Delegate.Combine(previous, value), expected);
                 } while (!ReferenceEquals(current, expected));
             }
             remove
@@ -238,7 +238,7 @@ namespace App.CryptoboxService
                 {
                     expected = current;
                     System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo> previous = expected;
-                    current = System.Threading.Interlocked.CompareExchange<System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>>(ref cryptoboxEvent, (System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>)InstanceHolder122.cor(previous, value), expected);
+                    current = System.Threading.Interlocked.CompareExchange<System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>>(ref cryptoboxEvent, (System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo>)System.Delegate.Remove(previous, value), expected);
                 } while (!ReferenceEquals(current, expected));
             }
         }
@@ -252,7 +252,7 @@ namespace App.CryptoboxService
             // The handler is read before the cancellation check, so the result uses one snapshot
             // of the field.
             System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo> handler = cryptoboxEvent;
-            if (InstanceHolder062.ckb(CancelSource))
+            if (CancelSource.IsCancellationRequested)
             {
                 return false;
             }
@@ -267,11 +267,11 @@ namespace App.CryptoboxService
             if (handler != null)
             {
                 // Events are suppressed after cancellation even when handlers remain.
-                if (InstanceHolder062.ckb(CancelSource))
+                if (CancelSource.IsCancellationRequested)
                 {
                     return;
                 }
-                InstanceHolder123.cot(handler, this, eventInfo);
+                handler(this, eventInfo);
             }
         }
 

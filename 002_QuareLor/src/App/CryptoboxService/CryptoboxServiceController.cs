@@ -92,7 +92,7 @@ namespace App.CryptoboxService
             string configPath = Path.Combine(GetServerPath(StringLookup.cao(19026)), StringLookup.cao(19038));
             var iniFile = new IniFile(configPath);
             string value = iniFile.ReadValue(StringLookup.cao(19010), StringLookup.cao(19017));
-            InstanceHolder136.cpt(this, StringLookup.cao(19020), value);
+            Connect(StringLookup.cao(19020), value);
         }
 
         /// <summary>

@@ -5,8 +5,8 @@ using QuareLor.CBIOS;
 
 namespace App.CryptoboxService {
     /// <summary>
-    /// Session over one connected key that also serves as its own BoxInfo. Every device call passes
-    /// the host from InstanceHolder021.GetHost and this session.
+    /// Session over one connected key that also serves as its own BoxInfo. Every device call goes
+    /// to the owning manager with this session.
     /// </summary>
     internal class CryptoboxSession : BoxInfo, QuareLor.CBIOS.ICryptobox, QuareLor.CBIOS.IBoxInfo, System.IDisposable
     {
@@ -25,10 +25,10 @@ namespace App.CryptoboxService {
             // The notification watcher starts only when the owner is a RuntimeHost, because
             // EvtNotify casts the host to that type. For any other owner, cts and task stay null,
             // and closing and disposing skip the watcher steps.
-            if (InstanceHolder025.GetOwner(s) is RuntimeHost)
+            if (s.Owner is RuntimeHost)
             {
                 this.cts = new CancellationTokenSource();
-                this.task = InstanceHolder055.StartTask(new System.Action(this.EvtNotify));
+                this.task = new BackgroundTask(new System.Action(this.EvtNotify));
             }
             else
                 task = null;
@@ -57,10 +57,10 @@ namespace App.CryptoboxService {
             // second Dispose does nothing more.
             if (this.cts == null)
                 return;
-            InstanceHolder060.CancelSource(this.cts);
+            this.cts.Dispose();
             // Waiting for the task before clearing the fields keeps EvtNotify from reading
             // this.cts after it becomes null.
-            InstanceHolder061.WaitTask(this.task);
+            this.task.Complete();
             this.cts = null;
             this.task = null;
         }
@@ -93,9 +93,9 @@ namespace App.CryptoboxService {
                     {
                         // The task status is captured before its source and task are released.
                         // This value decides whether the disconnect notification is sent.
-                        local_4 = (int)InstanceHolder063.GetStatus(this.task) == ResourceData.GetInt(2);
-                        InstanceHolder064.ReleaseSource(this.cts);
-                        InstanceHolder065.ReleaseTask(this.task);
+                        local_4 = (int)this.task.Status == ResourceData.GetInt(2);
+                        this.cts.Cancel();
+                        this.task.Reset();
                     }
                 }
                 finally
@@ -104,7 +104,7 @@ namespace App.CryptoboxService {
                     // throws. The outer catch then turns that failure into the false-style result.
                     if (dispose || local_4)
                     {
-                        InstanceHolder066.NotifyDisconnected(InstanceHolder021.GetHost(this), this);
+                        this.Owner.ResetBoxState(this);
                     }
                 }
             }
@@ -117,7 +117,7 @@ namespace App.CryptoboxService {
 
         public void CheckBox()
         {
-            InstanceHolder067.CheckBox(InstanceHolder021.GetHost(this), this);
+            this.Owner.ResetBox(this);
         }
 
         public byte[] ReadRAM(RAMType ram, int offset, int size)
@@ -127,7 +127,7 @@ namespace App.CryptoboxService {
 
         public byte[] ReadRAM(RAMType ram, int offset, int size, byte[] password)
         {
-            return InstanceHolder069.ReadRam(InstanceHolder021.GetHost(this), this, ram, offset, size, password);
+            return this.Owner.ReadRam(this, ram, offset, size, password);
         }
 
         public byte[] ReadRAM(RAMType ram, int offset, int size, string password)
@@ -142,7 +142,7 @@ namespace App.CryptoboxService {
 
         public void WriteRAM(RAMType ram, byte[] data, int offset, byte[] password)
         {
-            InstanceHolder072.WriteRam(InstanceHolder021.GetHost(this), this, ram, data, offset, password);
+            this.Owner.WriteRam(this, ram, data, offset, password);
         }
 
         public void WriteRAM(RAMType ram, byte[] data, int offset, string password)
@@ -160,7 +160,7 @@ namespace App.CryptoboxService {
         /// </summary>
         public void Login(CryptoboxLoginType type, [ReadOnlyArray] byte[] password)
         {
-            InstanceHolder073.Login(InstanceHolder021.GetHost(this), this, type, password);
+            this.Owner.Login(this, type, password);
             switch (type)
             {
                 case CryptoboxLoginType.Admin:
@@ -172,7 +172,7 @@ namespace App.CryptoboxService {
                 // Any other login type throws, but only after the device call has already run with
                 // it.
                 default:
-                    throw InstanceHolder074.CreateLoginTypeError();
+                    throw new NotSupportedException();
             }
         }
 
@@ -190,7 +190,7 @@ namespace App.CryptoboxService {
             bool result = ResourceData.GetInt(1) != 0;
             try
             {
-                InstanceHolder076.Logout(InstanceHolder021.GetHost(this), this);
+                this.Owner.LogoutBox(this);
                 this.loginInfo = (BoxLoginInfo)ResourceData.GetInt(0);
             }
             catch
@@ -202,7 +202,7 @@ namespace App.CryptoboxService {
 
         public void SetPassword(CryptoboxLoginType type, [ReadOnlyArray] byte[] oldPassword, [ReadOnlyArray] byte[] newPassword)
         {
-            InstanceHolder077.SetPassword(InstanceHolder021.GetHost(this), this, type, oldPassword, newPassword);
+            this.Owner.LoginWithChallenge(this, type, oldPassword, newPassword);
         }
 
         public void SetPassword(CryptoboxLoginType type, string oldPassword, string newPassword)
@@ -242,17 +242,17 @@ namespace App.CryptoboxService {
 
         public byte[] Rand(uint length)
         {
-            return InstanceHolder085.Rand(InstanceHolder021.GetHost(this), this, length);
+            return this.Owner.ReadBoxInfo(this, length);
         }
 
         public void SetSessionKey(IRijndaelCryptKey key)
         {
-            InstanceHolder086.SetKey(InstanceHolder021.GetHost(this), this, (BoxKeyType)ResourceData.GetInt(0), key, null);
+            this.Owner.WriteBoxKey(this, (BoxKeyType)ResourceData.GetInt(0), key, null);
         }
 
         public void SetPrivateKey(IRijndaelCryptKey key, [ReadOnlyArray] byte[] password)
         {
-            InstanceHolder086.SetKey(InstanceHolder021.GetHost(this), this, (BoxKeyType)ResourceData.GetInt(1), key, password);
+            this.Owner.WriteBoxKey(this, (BoxKeyType)ResourceData.GetInt(1), key, password);
         }
 
         public void SetPrivateKey(IRijndaelCryptKey key, string password)
@@ -262,17 +262,17 @@ namespace App.CryptoboxService {
 
         public byte[] CryptSession([ReadOnlyArray] byte[] data)
         {
-            return InstanceHolder088.Crypt(InstanceHolder021.GetHost(this), this, (BoxKeyType)ResourceData.GetInt(0), data);
+            return this.Owner.ReadBoxKey(this, (BoxKeyType)ResourceData.GetInt(0), data);
         }
 
         public byte[] CryptPrivate([ReadOnlyArray] byte[] data)
         {
-            return InstanceHolder088.Crypt(InstanceHolder021.GetHost(this), this, (BoxKeyType)ResourceData.GetInt(1), data);
+            return this.Owner.ReadBoxKey(this, (BoxKeyType)ResourceData.GetInt(1), data);
         }
 
         public byte[] CryptFixed([ReadOnlyArray] byte[] data)
         {
-            return InstanceHolder088.Crypt(InstanceHolder021.GetHost(this), this, (BoxKeyType)ResourceData.GetInt(4), data);
+            return this.Owner.ReadBoxKey(this, (BoxKeyType)ResourceData.GetInt(4), data);
         }
 
         public byte[] RSAEncryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data)
@@ -282,7 +282,7 @@ namespace App.CryptoboxService {
 
         public byte[] RSAEncryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, [ReadOnlyArray] byte[] password)
         {
-            return InstanceHolder090.RsaCrypt(InstanceHolder021.GetHost(this), this, ResourceData.GetInt(1) != 0, type, data, password);
+            return this.Owner.ComputeRsa(this, ResourceData.GetInt(1) != 0, type, data, password);
         }
 
         public byte[] RSAEncryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, string password)
@@ -297,7 +297,7 @@ namespace App.CryptoboxService {
 
         public byte[] RSADecryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, [ReadOnlyArray] byte[] password)
         {
-            return InstanceHolder090.RsaCrypt(InstanceHolder021.GetHost(this), this, ResourceData.GetInt(0) != 0, type, data, password);
+            return this.Owner.ComputeRsa(this, ResourceData.GetInt(0) != 0, type, data, password);
         }
 
         public byte[] RSADecryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data, string password)
@@ -311,7 +311,7 @@ namespace App.CryptoboxService {
         /// </summary>
         private void EvtNotify()
         {
-            RuntimeHost host = (RuntimeHost)(object)InstanceHolder021.GetHost(this);
+            RuntimeHost host = (RuntimeHost)this.Owner;
             int interval = (int)host.NotifyInterval;
             while (true)
             {
@@ -319,16 +319,16 @@ namespace App.CryptoboxService {
                 {
                     // The delay and the wait share the session token, so cancelling ends the sleep
                     // at once through OperationCanceledException.
-                    InstanceHolder096.Wait(InstanceHolder095.Delay(interval, this.cts.Token), this.cts.Token);
+                    System.Threading.Tasks.Task.Delay(interval, this.cts.Token).Wait(this.cts.Token);
                     CancellationToken cancellationToken = this.cts.Token;
                     cancellationToken.ThrowIfCancellationRequested();
                     // An inactive host falls through to the break and ends the watcher for good.
                     // It does not wait for the host to become active again.
-                    if (InstanceHolder098.IsActive(host))
+                    if (host.IsRunning)
                     {
                         try
                         {
-                            InstanceHolder099.Notify(this);
+                            this.CheckBox();
                             continue;
                         }
                         catch (TimeoutException)
@@ -351,17 +351,17 @@ namespace App.CryptoboxService {
 
         /// <summary>
         /// Turns a text password into a fixed-length key buffer of ResourceData.GetInt(8) bytes,
-        /// using the encoding from InstanceHolder100.
+        /// encoded as UTF-8.
         /// </summary>
         internal static byte[] PasswordToKey(string password)
         {
-            byte[] buffer = InstanceHolder101.GetBytes(InstanceHolder100.GetEncoding(), password);
+            byte[] buffer = System.Text.Encoding.UTF8.GetBytes(password);
             // Passwords whose encoded form is longer than the fixed length are rejected rather
             // than cut short. This keeps two different long passwords from mapping to the same
             // key.
             if (buffer.Length > ResourceData.GetInt(8))
             {
-                throw InstanceHolder102.CreateArgumentException(StringLookup.GetString(19278));
+                throw new InvalidOperationException(StringLookup.GetString(19278));
             }
             // Array.Resize pads shorter input with zero bytes. For example, a 3-byte encoding
             // becomes those 3 bytes followed by zeros up to the full length.

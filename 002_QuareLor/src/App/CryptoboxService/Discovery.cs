@@ -64,20 +64,4 @@ namespace App.CryptoboxService
             onReceipt(new Receipt { Result = (T)result, Host = host });
         }
     }
-
-    internal sealed class SingletonHolder066
-    {
-        internal static byte[] elv(WritableItem item)
-        {
-            return item.ToBytes();
-        }
-    }
-
-    internal sealed class SingletonHolder129
-    {
-        internal static void eqr(Packet packet, byte[] data, LabelPair host)
-        {
-            packet.Receive(data, host);
-        }
-    }
 }

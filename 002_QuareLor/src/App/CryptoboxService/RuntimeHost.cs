@@ -105,7 +105,7 @@ namespace App.CryptoboxService
             Disconnect();
         }
 
-        protected internal override void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             Disconnect();
             base.Dispose(disposing);

@@ -54,7 +54,7 @@ namespace App.CryptoboxService {
                 // replies still in flight.
                 state = result;
                 //提交发送数据
-                var sendTask = send(StringLookup.cao(19982), SingletonHolder066.elv(item));
+                var sendTask = send(StringLookup.cao(19982), item.ToBytes());
                 //尝试发送广播数据
                 var sendTasks = new List<Task>();
                 Func<NetworkInterface, bool> interfaceFilter = hostOnline<T>;
@@ -79,7 +79,7 @@ namespace App.CryptoboxService {
                         var ba_str = new IPAddress(ca).ToString();
                         // Subnet sends are started but not awaited, so their failures do not reach
                         // the caller.
-                        var task = send(ba_str, SingletonHolder066.elv(item));
+                        var task = send(ba_str, item.ToBytes());
                         sendTasks.Add(task);
                     }
                 }
@@ -149,7 +149,7 @@ namespace App.CryptoboxService {
             {
                 return;
             }
-            SingletonHolder129.eqr(state, data, label);
+            state.Receive(data, label);
         }
     }
     /// <summary>

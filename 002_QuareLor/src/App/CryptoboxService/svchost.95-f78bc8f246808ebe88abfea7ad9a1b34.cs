@@ -1055,7 +1055,6 @@ namespace App.CryptoboxService
     {
         internal static InstanceHolder025 Shared;
         internal static CryptoboxManagerBase chf(BoxInfo info) { return info.Owner; }
-        internal static CryptoboxManagerBase GetOwner(BoxInfo info) { return info.Owner; }
     }
     internal sealed class InstanceHolder026
     {
@@ -1112,7 +1111,6 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder039
     {
         internal static InstanceHolder039 Shared;
-        internal static QuareLor.CBIOS.ICryptobox cih(CryptoboxManagerBase manager, int boxIndex, int appID) { return manager.OpenByIndex(boxIndex, appID); }
     }
     internal sealed class InstanceHolder040
     {
@@ -1173,12 +1171,10 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder054
     {
         public static InstanceHolder054 Shared;
-        internal static System.Threading.CancellationTokenSource cjl() { return new System.Threading.CancellationTokenSource(); }
     }
     internal sealed class InstanceHolder055
     {
         public static InstanceHolder055 Shared;
-        internal static IExtendedTaskState StartTask(Action action) { return new BackgroundTask(action); }
     }
     internal sealed class InstanceHolder056
     {
@@ -1200,44 +1196,34 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder060
     {
         internal static InstanceHolder060 Shared;
-        internal static void cjx(System.Threading.CancellationTokenSource source) { source.Dispose(); }
-        internal static void CancelSource(System.Threading.CancellationTokenSource source) { source.Dispose(); }
     }
     internal sealed class InstanceHolder061
     {
         internal static InstanceHolder061 Shared;
-        internal static void WaitTask(IExtendedTaskState task) { task.Complete(); }
     }
     internal sealed class InstanceHolder062
     {
         internal static InstanceHolder062 Shared;
-        internal static bool ckb(System.Threading.CancellationTokenSource source) { return source.IsCancellationRequested; }
     }
     internal sealed class InstanceHolder063
     {
         internal static InstanceHolder063 Shared;
-        internal static System.Threading.Tasks.TaskStatus GetStatus(ITaskState task) { return task.Status; }
     }
     internal sealed class InstanceHolder064
     {
         internal static InstanceHolder064 Shared;
-        internal static void ckf(System.Threading.CancellationTokenSource source) { source.Cancel(); }
-        internal static void ReleaseSource(System.Threading.CancellationTokenSource source) { source.Cancel(); }
     }
     internal sealed class InstanceHolder065
     {
         internal static InstanceHolder065 Shared;
-        internal static void ReleaseTask(ITaskState task) { ((IExtendedTaskState)task).Reset(); }
     }
     internal sealed class InstanceHolder066
     {
         internal static InstanceHolder066 Shared;
-        internal static void NotifyDisconnected(CryptoboxManagerBase host, CryptoboxSession session) { host.ResetBoxState(session); }
     }
     internal sealed class InstanceHolder067
     {
         internal static InstanceHolder067 Shared;
-        internal static void CheckBox(CryptoboxManagerBase host, CryptoboxSession session) { host.ResetBox(session); }
     }
     internal sealed class InstanceHolder068
     {
@@ -1246,7 +1232,6 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder069
     {
         internal static InstanceHolder069 Shared;
-        internal static byte[] ReadRam(CryptoboxManagerBase host, CryptoboxSession session, QuareLor.CBIOS.RAMType ram, int offset, int size, byte[] password) { return host.ReadRam(session, ram, offset, size, password); }
     }
     internal sealed class InstanceHolder070
     {
@@ -1261,19 +1246,15 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder072
     {
         internal static InstanceHolder072 Shared;
-        internal static void WriteRam(CryptoboxManagerBase host, CryptoboxSession session, QuareLor.CBIOS.RAMType ram, byte[] data, int offset, byte[] password) { host.WriteRam(session, ram, data, offset, password); }
     }
     internal sealed class InstanceHolder073
     {
         internal static InstanceHolder073 Shared;
-        internal static void Login(CryptoboxManagerBase host, CryptoboxSession session, QuareLor.CBIOS.CryptoboxLoginType type, byte[] password) { host.Login(session, type, password); }
     }
     internal sealed class InstanceHolder074
     {
         public static InstanceHolder074 Shared;
-        internal static Exception ckz() { return new NotSupportedException(); }
         internal static Exception Create() { return new NotSupportedException(); }
-        internal static Exception CreateLoginTypeError() { return new NotSupportedException(); }
     }
     internal sealed class InstanceHolder075
     {
@@ -1282,12 +1263,10 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder076
     {
         internal static InstanceHolder076 Shared;
-        internal static void Logout(CryptoboxManagerBase host, CryptoboxSession session) { host.LogoutBox(session); }
     }
     internal sealed class InstanceHolder077
     {
         internal static InstanceHolder077 Shared;
-        internal static void SetPassword(CryptoboxManagerBase host, CryptoboxSession session, QuareLor.CBIOS.CryptoboxLoginType type, byte[] oldPassword, byte[] newPassword) { host.LoginWithChallenge(session, type, oldPassword, newPassword); }
     }
     internal sealed class InstanceHolder078
     {
@@ -1325,12 +1304,10 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder085
     {
         internal static InstanceHolder085 Shared;
-        internal static byte[] Rand(CryptoboxManagerBase host, CryptoboxSession session, uint length) { return host.ReadBoxInfo(session, length); }
     }
     internal sealed class InstanceHolder086
     {
         internal static InstanceHolder086 Shared;
-        internal static void SetKey(CryptoboxManagerBase host, CryptoboxSession session, QuareLor.CBIOS.BoxKeyType keyType, QuareLor.CBIOS.IRijndaelCryptKey key, byte[] password) { host.WriteBoxKey(session, keyType, key, password); }
     }
     internal sealed class InstanceHolder087
     {
@@ -1339,7 +1316,6 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder088
     {
         internal static InstanceHolder088 Shared;
-        internal static byte[] Crypt(CryptoboxManagerBase host, CryptoboxSession session, QuareLor.CBIOS.BoxKeyType keyType, byte[] data) { return host.ReadBoxKey(session, keyType, data); }
     }
     internal sealed class InstanceHolder089
     {
@@ -1348,7 +1324,6 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder090
     {
         internal static InstanceHolder090 Shared;
-        internal static byte[] RsaCrypt(CryptoboxManagerBase host, CryptoboxSession session, bool encrypt, QuareLor.CBIOS.RSAKeyType type, byte[] data, byte[] password) { return host.ComputeRsa(session, encrypt, type, data, password); }
     }
     internal sealed class InstanceHolder091
     {
@@ -1369,12 +1344,10 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder095
     {
         public static InstanceHolder095 Shared;
-        internal static System.Threading.Tasks.Task Delay(int milliseconds, System.Threading.CancellationToken token) { return System.Threading.Tasks.Task.Delay(milliseconds, token); }
     }
     internal sealed class InstanceHolder096
     {
         internal static InstanceHolder096 Shared;
-        internal static void Wait(System.Threading.Tasks.Task task, System.Threading.CancellationToken token) { task.Wait(token); }
     }
     internal sealed class InstanceHolder097
     {
@@ -1383,133 +1356,106 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder098
     {
         internal static InstanceHolder098 Shared;
-        internal static bool IsActive(RuntimeHost host) { return host.IsRunning; }
     }
     internal sealed class InstanceHolder099
     {
         public static InstanceHolder099 Shared;
-        internal static void Notify(CryptoboxSession session) { session.CheckBox(); }
     }
     internal sealed class InstanceHolder100
     {
         public static InstanceHolder100 Shared;
-        internal static System.Text.Encoding GetEncoding() { return System.Text.Encoding.UTF8; }
     }
     internal sealed class InstanceHolder101
     {
         internal static InstanceHolder101 Shared;
-        internal static byte[] GetBytes(System.Text.Encoding encoding, string value) { return encoding.GetBytes(value); }
     }
     internal sealed class InstanceHolder102
     {
         public static InstanceHolder102 Shared;
-        internal static Exception cnd(string message) { return new InvalidOperationException(message); }
-        internal static Exception CreateArgumentException(string message) { return new InvalidOperationException(message); }
     }
     internal sealed class InstanceHolder103
     {
         internal static InstanceHolder103 Shared;
-        internal static QuareLor.CBIOS.CbuScRsaKeyInfo GetKeyInfoRsa(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index) { return host.GetRsaKeyInfo(session, index); }
     }
     internal sealed class InstanceHolder104
     {
         internal static InstanceHolder104 Shared;
-        internal static void SetKeyRsa(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index, QuareLor.CBIOS.ICbuScRsaKey key, QuareLor.CBIOS.CbuScRsaKeyInfo info) { host.SetRsaKey(session, index, key, info); }
     }
     internal sealed class InstanceHolder105
     {
         internal static InstanceHolder105 Shared;
-        internal static void SetKeyInfoRsa(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index, QuareLor.CBIOS.CbuScRsaKeyInfo info) { host.SetRsaKeyInfo(session, index, info); }
     }
     internal sealed class InstanceHolder106
     {
         internal static InstanceHolder106 Shared;
-        internal static byte[] EncryptRsa(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index, QuareLor.CBIOS.CbuScRsaKeyMode mode, byte[] data) { return host.ExportRsaKey(session, index, mode, data); }
     }
     internal sealed class InstanceHolder107
     {
         internal static InstanceHolder107 Shared;
-        internal static byte[] DecryptRsa(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index, QuareLor.CBIOS.CbuScRsaKeyMode mode, byte[] data) { return host.ImportRsaKey(session, index, mode, data); }
     }
     internal sealed class InstanceHolder108
     {
         internal static InstanceHolder108 Shared;
-        internal static void SetKeyAes(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index, byte[] key, QuareLor.CBIOS.CbuScAesKeyInfo info) { host.SetAesKey(session, index, key, info); }
     }
     internal sealed class InstanceHolder109
     {
         internal static InstanceHolder109 Shared;
-        internal static void SetKeyInfoAes(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index, QuareLor.CBIOS.CbuScAesKeyInfo info) { host.SetAesKeyInfo(session, index, info); }
     }
     internal sealed class InstanceHolder110
     {
         internal static InstanceHolder110 Shared;
-        internal static QuareLor.CBIOS.CbuScAesKeyInfo GetKeyInfoAes(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index) { return host.GetAesKeyInfo(session, index); }
     }
     internal sealed class InstanceHolder111
     {
         internal static InstanceHolder111 Shared;
-        internal static byte[] CryptAes(CryptoboxManagerBase host, CbuScCryptoboxSession session, int index, QuareLor.CBIOS.CbuScAesKeyMode mode, byte[] iv, byte[] data) { return host.ComputeAesKey(session, index, mode, data, iv); }
     }
     internal sealed class InstanceHolder112
     {
         internal static InstanceHolder112 Shared;
-        internal static void cnx(CryptoboxManagerBase manager, bool disposing) { manager.Dispose(disposing); }
     }
     internal sealed class InstanceHolder113
     {
         public static InstanceHolder113 Shared;
-        internal static QuareLor.CBIOS.ICryptobox cnz(CryptoboxManagerBase manager, int boxId, int appId, object handle) { return manager.OpenCryptobox(boxId, appId, handle); }
     }
     internal sealed class InstanceHolder114
     {
         public static InstanceHolder114 Shared;
-        internal static QuareLor.CBIOS.ICryptobox cob(CryptoboxManagerBase manager, int boxName, int appId, object handle) { return manager.OpenCryptoboxWithSession(boxName, appId, handle); }
     }
     internal sealed class InstanceHolder115
     {
         internal static InstanceHolder115 Shared;
-        internal static QuareLor.CBIOS.ICryptobox cod(CryptoboxManagerBase manager, int boxName, int appID) { return manager.OpenByName(boxName, appID); }
     }
     internal sealed class InstanceHolder116
     {
         public static InstanceHolder116 Shared;
-        internal static BoxInfo cof(CryptoboxManagerBase manager, object handle) { return new BoxInfo(manager, handle); }
     }
     internal sealed class InstanceHolder117
     {
         internal static InstanceHolder117 Shared;
-        internal static QuareLor.CBIOS.BoxType coh(BoxInfo info) { return info.BoxType; }
     }
     internal sealed class InstanceHolder118
     {
         public static InstanceHolder118 Shared;
-        internal static QuareLor.CBIOS.ICryptobox coj(BoxInfo info, int boxId, int appId) { return new CbuScCryptoboxSession(info, boxId, appId); }
     }
     internal sealed class InstanceHolder119
     {
         public static InstanceHolder119 Shared;
-        internal static QuareLor.CBIOS.ICryptobox col(BoxInfo info, int boxId, int appId) { return new CryptoboxSession(info, boxId, appId); }
     }
     internal sealed class InstanceHolder120
     {
         public static InstanceHolder120 Shared;
-        internal static string con(string format, object arg) { return string.Format(format, arg); }
     }
     internal sealed class InstanceHolder121
     {
         public static InstanceHolder121 Shared;
-        internal static Delegate cop(Delegate a, Delegate b) { return Delegate.Combine(a, b); }
     }
     internal sealed class InstanceHolder122
     {
         public static InstanceHolder122 Shared;
-        internal static Delegate cor(Delegate a, Delegate b) { return Delegate.Remove(a, b); }
     }
     internal sealed class InstanceHolder123
     {
         internal static InstanceHolder123 Shared;
-        internal static void cot(EventHandler<QuareLor.CBIOS.CryptoboxEventInfo> handler, object sender, QuareLor.CBIOS.CryptoboxEventInfo e) { handler.Invoke(sender, e); }
     }
     internal sealed class InstanceHolder124
     {
@@ -1565,7 +1511,6 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder136
     {
         public static InstanceHolder136 Shared;
-        internal static void cpt(RuntimeHost host, string server, string port) { host.Connect(server, port); }
     }
     internal sealed class InstanceHolder137
     {
@@ -1578,9 +1523,5 @@ namespace App.CryptoboxService
     internal sealed class InstanceHolder139
     {
         public static InstanceHolder139 Shared;
-    }
-    internal sealed class SingletonHolder157
-    {
-        internal static void esw(BackgroundTask task) { task.Reset(); }
     }
 }

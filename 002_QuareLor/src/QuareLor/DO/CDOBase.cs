@@ -41,7 +41,7 @@ namespace QuareLor.DO
 
         public void Set([ReadOnlyArray] byte[] signature, string password)
         {
-            Set(signature, InstanceHolder070.ckr(password));
+            Set(signature, CryptoboxSession.PasswordToKey(password));
         }
 
         void ICDOIncrementable.Inc(byte[] signature)
@@ -56,7 +56,7 @@ namespace QuareLor.DO
 
         public void Inc(byte[] signature, string password)
         {
-            Inc(signature, InstanceHolder070.ckr(password));
+            Inc(signature, CryptoboxSession.PasswordToKey(password));
         }
 
         void ICDOUnlimitable.Unlimited(byte[] signature)
@@ -73,7 +73,7 @@ namespace QuareLor.DO
 
         public void Unlimited(byte[] signature, string password)
         {
-            Unlimited(signature, InstanceHolder070.ckr(password));
+            Unlimited(signature, CryptoboxSession.PasswordToKey(password));
         }
 
         #endregion

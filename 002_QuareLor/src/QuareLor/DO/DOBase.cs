@@ -33,7 +33,7 @@ namespace QuareLor.DO
         /// </summary>
         public void Set(string password)
         {
-            Set(InstanceHolder070.ckr(password));
+            Set(CryptoboxSession.PasswordToKey(password));
         }
 
         public void Clear()
@@ -48,7 +48,7 @@ namespace QuareLor.DO
 
         public void Clear(string password)
         {
-            Clear(InstanceHolder070.ckr(password));
+            Clear(CryptoboxSession.PasswordToKey(password));
         }
 
         public void Inc()
@@ -63,7 +63,7 @@ namespace QuareLor.DO
 
         public void Inc(string password)
         {
-            Inc(InstanceHolder070.ckr(password));
+            Inc(CryptoboxSession.PasswordToKey(password));
         }
 
         public void Dec()
@@ -78,7 +78,7 @@ namespace QuareLor.DO
 
         public void Dec(string password)
         {
-            Dec(InstanceHolder070.ckr(password));
+            Dec(CryptoboxSession.PasswordToKey(password));
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace QuareLor.DO
 
         public void Unlimited(string password)
         {
-            Unlimited(InstanceHolder070.ckr(password));
+            Unlimited(CryptoboxSession.PasswordToKey(password));
         }
 
         public void Verify()
@@ -112,7 +112,7 @@ namespace QuareLor.DO
 
         public void Verify(string password)
         {
-            Verify(InstanceHolder070.ckr(password));
+            Verify(CryptoboxSession.PasswordToKey(password));
         }
     }
 }

@@ -124,7 +124,7 @@ namespace QuareLor.DO
         protected void RequireNoBoxHandle()
         {
             if (BoxHandle != null)
-                throw InstanceHolder102.cnd(StringLookup.cao(19086));
+                throw new InvalidOperationException(StringLookup.cao(19086));
         }
 
         protected int CurrentValue
@@ -290,7 +290,7 @@ namespace QuareLor.DO
         protected void RequireBoxHandle()
         {
             if (BoxHandle == null)
-                throw InstanceHolder102.cnd(StringLookup.cao(19158));
+                throw new InvalidOperationException(StringLookup.cao(19158));
         }
     }
 }

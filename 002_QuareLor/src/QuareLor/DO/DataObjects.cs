@@ -187,7 +187,7 @@ namespace QuareLor.DO
 
         public void Set(string value, string password)
         {
-            Set(value, InstanceHolder070.ckr(password));
+            Set(value, CryptoboxSession.PasswordToKey(password));
         }
 
         public void Verify(string value)
@@ -202,7 +202,7 @@ namespace QuareLor.DO
 
         public void Verify(string value, string password)
         {
-            Verify(value, InstanceHolder070.ckr(password));
+            Verify(value, CryptoboxSession.PasswordToKey(password));
         }
 
         internal static byte[] Hash(string value)
@@ -442,7 +442,7 @@ namespace QuareLor.DO
 
         public void Set(string value, byte[] signature, string password)
         {
-            Set(value, signature, InstanceHolder070.ckr(password));
+            Set(value, signature, CryptoboxSession.PasswordToKey(password));
         }
 
         public void Verify(string value)
@@ -458,7 +458,7 @@ namespace QuareLor.DO
 
         public void Verify(string value, string password)
         {
-            Verify(value, InstanceHolder070.ckr(password));
+            Verify(value, CryptoboxSession.PasswordToKey(password));
         }
     }
 

@@ -45,7 +45,7 @@ namespace QuareLor.DO
         }
         public void Set(byte[] data, int offset, string password)
         {
-            Set(data, offset, InstanceHolder070.StringToBytes(password));
+            Set(data, offset, CryptoboxSession.PasswordToKey(password));
         }
         
         public byte[] Get()
@@ -64,7 +64,7 @@ namespace QuareLor.DO
         }
         public byte[] Get(int size, int offset, string password)
         {
-            return Get(size, offset, InstanceHolder070.StringToBytes(password));
+            return Get(size, offset, CryptoboxSession.PasswordToKey(password));
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace QuareLor.DO
         protected override void ValidateWrite(int internalType)
         {
             RequireBoxHandle();
-            InstanceHolder025.chf(BoxHandle.Handle).SetBoxTimers(BoxHandle.Handle, GetSize(), internalType, (int) Ram, Offset, (int) Type);
+            BoxHandle.Handle.Owner.SetBoxTimers(BoxHandle.Handle, GetSize(), internalType, (int) Ram, Offset, (int) Type);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace QuareLor.DO
             bool success = true;
             try
             {
-                InstanceHolder025.chf(BoxHandle.Handle).SetBoxIndex(BoxHandle.Handle, GetSize());
+                BoxHandle.Handle.Owner.SetBoxIndex(BoxHandle.Handle, GetSize());
             }
             catch (TimeoutException)
             {
@@ -51,7 +51,7 @@ namespace QuareLor.DO
             RequireBoxHandle();
             // The size sent with each call comes from GetSize, so it follows any override in a
             // subclass.
-            InstanceHolder025.chf(BoxHandle.Handle).WriteBlock(BoxHandle.Handle, GetSize(), (int) operationType, data, length, signature);
+            BoxHandle.Handle.Owner.WriteBlock(BoxHandle.Handle, GetSize(), (int) operationType, data, length, signature);
         }
 
         protected override void ApplyOperation(DOOperationType operationType, byte[] data)
@@ -63,7 +63,7 @@ namespace QuareLor.DO
 
         protected override void ApplyOperationWithSignature(DOOperationType operationType, byte[] signature, byte[] password)
         {
-            throw InstanceHolder074.ckz();
+            throw new NotSupportedException();
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace QuareLor.DO
             RequireBoxHandle();
             // resultCode goes in as the expected size and comes back as the key's result. A null
             // result throws with that code.
-            byte[] result = InstanceHolder025.chf(BoxHandle.Handle).ReadBlockWithCount(BoxHandle.Handle, GetSize(), ref resultCode, op, password);
+            byte[] result = BoxHandle.Handle.Owner.ReadBlockWithCount(BoxHandle.Handle, GetSize(), ref resultCode, op, password);
 
             if (result == null)
             {
