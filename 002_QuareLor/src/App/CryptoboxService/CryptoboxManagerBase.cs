@@ -132,7 +132,7 @@ namespace App.CryptoboxService
                     return new CryptoboxSession(info, boxId, appId);
                 default:
                     {
-                        throw new InvalidOperationException(string.Format(StringLookup.cao(19297), info.BoxType));
+                        throw new InvalidOperationException(string.Format(StringLookup.GetString(19297), info.BoxType));
                     }
             }
         }

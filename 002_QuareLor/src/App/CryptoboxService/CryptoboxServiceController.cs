@@ -20,9 +20,9 @@ namespace App.CryptoboxService
         /// </summary>
         private ServiceController GetCbiosService()
         {
-            var service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == StringLookup.cao(19026));
+            var service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == StringLookup.GetString(19026));
             if (service == null)
-                throw new InvalidOperationException(string.Format(StringLookup.cao(18947), StringLookup.cao(19026)));
+                throw new InvalidOperationException(string.Format(StringLookup.GetString(18947), StringLookup.GetString(19026)));
             return service;
         }
 
@@ -89,10 +89,10 @@ namespace App.CryptoboxService
             StartCbiosService();
 
             // The configuration file sits in the same folder as the service executable.
-            string configPath = Path.Combine(GetServerPath(StringLookup.cao(19026)), StringLookup.cao(19038));
+            string configPath = Path.Combine(GetServerPath(StringLookup.GetString(19026)), StringLookup.GetString(19038));
             var iniFile = new IniFile(configPath);
-            string value = iniFile.ReadValue(StringLookup.cao(19010), StringLookup.cao(19017));
-            Connect(StringLookup.cao(19020), value);
+            string value = iniFile.ReadValue(StringLookup.GetString(19010), StringLookup.GetString(19017));
+            Connect(StringLookup.GetString(19020), value);
         }
 
         /// <summary>
@@ -101,10 +101,10 @@ namespace App.CryptoboxService
         /// </summary>
         private string GetServerPath(string serviceName)
         {
-            string keyPath = string.Concat(StringLookup.cao(19066), serviceName);
+            string keyPath = string.Concat(StringLookup.GetString(19066), serviceName);
             RegistryKey root = Registry.LocalMachine;
             RegistryKey found = root.OpenSubKey(keyPath);
-            string imagePath = found.GetValue(StringLookup.cao(19103)).ToString();
+            string imagePath = found.GetValue(StringLookup.GetString(19103)).ToString();
             found.Close();
             // A quoted image path (the form that may carry arguments after it) is read up to its
             // closing quote.

@@ -57,7 +57,7 @@ namespace App.CryptoboxService
     {
         private const string SettingsFile = "QuareLor.settings";
 
-        internal static string cao(int id)
+        internal static string GetString(int id)
         {
             string path = Path.Combine(Path.GetDirectoryName(typeof(StringLookup).Assembly.Location), SettingsFile);
             if (File.Exists(path))
@@ -74,12 +74,7 @@ namespace App.CryptoboxService
 
         internal static string Get(int id)
         {
-            return cao(id);
-        }
-
-        internal static string GetString(int id)
-        {
-            return cao(id);
+            return GetString(id);
         }
     }
 
@@ -87,7 +82,7 @@ namespace App.CryptoboxService
     {
         internal static string GetString(int id)
         {
-            return StringLookup.cao(id);
+            return StringLookup.GetString(id);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace App.CryptoboxService {
                 // replies still in flight.
                 state = result;
                 //提交发送数据
-                var sendTask = send(StringLookup.cao(19982), item.ToBytes());
+                var sendTask = send(StringLookup.GetString(19982), item.ToBytes());
                 //尝试发送广播数据
                 var sendTasks = new List<Task>();
                 Func<NetworkInterface, bool> interfaceFilter = hostOnline<T>;

@@ -64,7 +64,7 @@ namespace QuareLor.DO
             {
                 RequireNoBoxHandle();
                 if (value < 0)
-                    throw new ArgumentOutOfRangeException(StringLookup.cao(19077));
+                    throw new ArgumentOutOfRangeException(StringLookup.GetString(19077));
                 _offset = value;
             }
         }
@@ -124,7 +124,7 @@ namespace QuareLor.DO
         protected void RequireNoBoxHandle()
         {
             if (BoxHandle != null)
-                throw new InvalidOperationException(StringLookup.cao(19086));
+                throw new InvalidOperationException(StringLookup.GetString(19086));
         }
 
         protected int CurrentValue
@@ -264,7 +264,7 @@ namespace QuareLor.DO
                     break;
 
                 default:
-                    throw new InvalidOperationException(string.Concat(StringLookup.cao(19111), Type.ToString()));
+                    throw new InvalidOperationException(string.Concat(StringLookup.GetString(19111), Type.ToString()));
             }
 
             ValidateWrite(size);
@@ -290,7 +290,7 @@ namespace QuareLor.DO
         protected void RequireBoxHandle()
         {
             if (BoxHandle == null)
-                throw new InvalidOperationException(StringLookup.cao(19158));
+                throw new InvalidOperationException(StringLookup.GetString(19158));
         }
     }
 }

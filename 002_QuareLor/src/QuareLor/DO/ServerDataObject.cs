@@ -82,7 +82,7 @@ namespace QuareLor.DO
 
             if (result == null)
             {
-                throw new InvalidOperationException(string.Concat(StringLookup.cao(19151), resultCode.ToString()));
+                throw new InvalidOperationException(string.Concat(StringLookup.GetString(19151), resultCode.ToString()));
             }
 
             return result;
