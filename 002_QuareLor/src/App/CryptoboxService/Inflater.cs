@@ -119,7 +119,7 @@ namespace App.CryptoboxService
                 else if (this.blockType == 1)
                 {
                     this.storedRemaining = 0;
-                    this.tree = DeflateTables.cdc;
+                    this.tree = DeflateTables.FixedTree;
                     this.endOfBlock = false;
                 }
                 else if (this.blockType == 2)
@@ -128,7 +128,7 @@ namespace App.CryptoboxService
                     IntPair[] distances;
                     this.ReadDynamicTrees(this.input, out literals, out distances);
                     this.storedRemaining = 0;
-                    this.tree = DeflateTables.cdk(literals, distances);
+                    this.tree = DeflateTables.BuildTree(literals, distances);
                     this.endOfBlock = false;
                 }
                 this.blockEnd = this.input.position;
@@ -259,7 +259,7 @@ namespace App.CryptoboxService
             {
                 int baseLength;
                 int extraBits;
-                DeflateTables.cdk(symbol, out baseLength, out extraBits);
+                DeflateTables.GetLengthBase(symbol, out baseLength, out extraBits);
                 if (extraBits > 0)
                 {
                     return baseLength + input.ReadBits(extraBits);
@@ -270,8 +270,8 @@ namespace App.CryptoboxService
             private static int DecodeDistance(BitInput input, HuffmanNode root)
             {
                 int code = DecodeSymbol(input, root);
-                int baseDistance = DeflateTables.cdg[code];
-                int extraBits = DeflateTables.cdh[code];
+                int baseDistance = DeflateTables.DistanceBase[code];
+                int extraBits = DeflateTables.DistanceExtraBits[code];
                 if (extraBits <= 0)
                 {
                     return baseDistance;
@@ -287,28 +287,28 @@ namespace App.CryptoboxService
                 int literalCount = input.ReadBits(5) + 0x101;
                 int distanceCount = input.ReadBits(5) + 1;
                 int codeLengthCount = input.ReadBits(4) + 4;
-                int[] order = DeflateTables.cdd;
+                int[] order = DeflateTables.CodeLengthOrder;
                 int[] codeLengthLengths = new int[0x13];
                 for (int i = 0; i < codeLengthCount; i++)
                 {
                     // Code-length code lengths arrive in table order, and entries not sent stay 0.
                     codeLengthLengths[order[i]] = input.ReadBits(3);
                 }
-                IntPair[] codeLengthCodes = DeflateTables.cdk(codeLengthLengths);
-                HuffmanNode codeLengthTree = DeflateTables.fao(codeLengthCodes);
+                IntPair[] codeLengthCodes = DeflateTables.CodesFromLengths(codeLengthLengths);
+                HuffmanNode codeLengthTree = DeflateTables.BuildRoot(codeLengthCodes);
                 int[] lengths = ReadCodeLengths(input, codeLengthTree, literalCount + distanceCount);
                 literals = new IntPair[literalCount];
                 for (int i = 0; i < literalCount; i++)
                 {
                     literals[i].Y = lengths[i];
                 }
-                DeflateTables.cdk(literals);
+                DeflateTables.AssignCodes(literals);
                 distances = new IntPair[distanceCount];
                 for (int i = 0; i < distanceCount; i++)
                 {
                     distances[i].Y = lengths[i + literalCount];
                 }
-                DeflateTables.cdk(distances);
+                DeflateTables.AssignCodes(distances);
             }
 
             private static int[] ReadCodeLengths(BitInput input, HuffmanNode tree, int count)
