@@ -11,7 +11,7 @@ namespace App.CryptoboxService
     /// </summary>
     internal class CbuScCryptoboxSession : CryptoboxSession, ICbuScCryptobox, ICryptobox, IBoxInfo, System.IDisposable
     {
-        public CbuScCryptoboxSession(BoxInfo s, int _id, int deviceVersion) : base(s, _id, deviceVersion)
+        public CbuScCryptoboxSession(BoxInfo info, int boxIndex, int appId) : base(info, boxIndex, appId)
         {
         }
 

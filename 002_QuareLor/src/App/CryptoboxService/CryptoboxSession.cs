@@ -15,17 +15,17 @@ namespace App.CryptoboxService {
         private CancellationTokenSource cts;
 
         /// <summary>
-        /// The _id and deviceVersion arguments are stored as ProgressStep and ProgressLimit, which
-        /// have private setters. They cannot change after construction.
+        /// The boxIndex and appId arguments are stored as BoxIndex and AppId, which have private
+        /// setters. They cannot change after construction.
         /// </summary>
-        internal CryptoboxSession(BoxInfo s, int _id, int deviceVersion) : base(s)
+        internal CryptoboxSession(BoxInfo info, int boxIndex, int appId) : base(info)
         {
-            this.ProgressStep = _id;
-            this.ProgressLimit = deviceVersion;
+            this.BoxIndex = boxIndex;
+            this.AppId = appId;
             // The notification watcher starts only when the owner is a RuntimeHost, because
             // EvtNotify casts the host to that type. For any other owner, cts and task stay null,
             // and closing and disposing skip the watcher steps.
-            if (s.Owner is RuntimeHost)
+            if (info.Owner is RuntimeHost)
             {
                 this.cts = new CancellationTokenSource();
                 this.task = new BackgroundTask(new System.Action(this.EvtNotify));
@@ -83,17 +83,17 @@ namespace App.CryptoboxService {
             // Dispose.
             if (this.cts == null || this.cts.IsCancellationRequested)
                 return ResourceData.GetInt(1) != 0;
-            bool local_3 = ResourceData.GetInt(1) != 0;
+            bool result = ResourceData.GetInt(1) != 0;
             try
             {
-                bool local_4 = ResourceData.GetInt(0) != 0;
+                bool wasRunning = ResourceData.GetInt(0) != 0;
                 try
                 {
                     if (this.task != null)
                     {
                         // The task status is captured before its source and task are released.
                         // This value decides whether the disconnect notification is sent.
-                        local_4 = (int)this.task.Status == ResourceData.GetInt(2);
+                        wasRunning = (int)this.task.Status == ResourceData.GetInt(2);
                         this.cts.Cancel();
                         this.task.Reset();
                     }
@@ -102,7 +102,7 @@ namespace App.CryptoboxService {
                 {
                     // The finally block sends the notification even if releasing the watcher
                     // throws. The outer catch then turns that failure into the false-style result.
-                    if (dispose || local_4)
+                    if (dispose || wasRunning)
                     {
                         this.Owner.ResetBoxState(this);
                     }
@@ -110,9 +110,9 @@ namespace App.CryptoboxService {
             }
             catch
             {
-                local_3 = ResourceData.GetInt(0) != 0;
+                result = ResourceData.GetInt(0) != 0;
             }
-            return local_3;
+            return result;
         }
 
         public void CheckBox()
@@ -369,13 +369,13 @@ namespace App.CryptoboxService {
             return buffer;
         }
 
-        internal int ProgressStep
+        internal int BoxIndex
         {
             get;
             private set;
         }
 
-        internal int ProgressLimit
+        internal int AppId
         {
             get;
             private set;

@@ -155,7 +155,7 @@ namespace App.CryptoboxService
                 if (session != null && !sessions.TryGetValue(session, out sid))
                     sessions[session] = sid = ++lastSession;
                 if (session != null)
-                    app = session.ProgressLimit;
+                    app = session.AppId;
                 writer.Write((byte)op);
                 writer.Write(box == null ? 0 : (int)box.Handle);
                 writer.Write(sid);

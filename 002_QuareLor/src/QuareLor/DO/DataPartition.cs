@@ -46,7 +46,7 @@ namespace QuareLor.DO
         public void Connect(ICryptobox box)
         {
             var session = (CryptoboxSession) box;
-            appInfo = session.Owner.QueryRecord(session, AppID, session.ProgressStep);
+            appInfo = session.Owner.QueryRecord(session, AppID, session.BoxIndex);
             foreach (DataObject dataObject in objects)
             {
                 dataObject.Attach(session);
