@@ -20,12 +20,12 @@ namespace App.CryptoboxService {
         /// <summary>
         /// Passing false still cancels the token (Reset) but keeps the token source and task alive.
         /// </summary>
-        protected virtual void ReleaseResources(bool what)
+        protected virtual void ReleaseResources(bool disposing)
         {
             if (tokenSource != null)
             {
                 Reset();
-                if (what != false)
+                if (disposing != false)
                 {
                     tokenSource.Dispose();
                     // Clearing these makes a second release a no-op, but later use of Code,

@@ -57,7 +57,7 @@ namespace App.CryptoboxService {
                 var sendTask = send(StringLookup.GetString(19982), item.ToBytes());
                 //尝试发送广播数据
                 var sendTasks = new List<Task>();
-                Func<NetworkInterface, bool> interfaceFilter = hostOnline<T>;
+                Func<NetworkInterface, bool> interfaceFilter = isEthernetOrWireless<T>;
                 // Only Ethernet and Wi-Fi adapters are used; loopback, tunnels and other types get
                 // no broadcast.
                 var interfaces = NetworkInterface.GetAllNetworkInterfaces().Where(interfaceFilter);
@@ -68,18 +68,18 @@ namespace App.CryptoboxService {
                         if (uni.Address.AddressFamily != AddressFamily.InterNetwork)
                             continue;
                         //根据 ip 地址以及 子网掩码得到广播地址
-                        var ba = uni.Address.GetAddressBytes();
-                        var mi = uni.IPv4Mask.GetAddressBytes();
-                        var ca = new byte[ba.Length];
-                        for (var i = 0; i < ca.Length; i++)
+                        var addressBytes = uni.Address.GetAddressBytes();
+                        var maskBytes = uni.IPv4Mask.GetAddressBytes();
+                        var broadcastBytes = new byte[addressBytes.Length];
+                        for (var i = 0; i < broadcastBytes.Length; i++)
                         {
-                            ca[i] = (byte)(ba[i] | (~mi[i]));
+                            broadcastBytes[i] = (byte)(addressBytes[i] | (~maskBytes[i]));
                         }
                         //将得到的广播地址发送数据
-                        var ba_str = new IPAddress(ca).ToString();
+                        var broadcastAddress = new IPAddress(broadcastBytes).ToString();
                         // Subnet sends are started but not awaited, so their failures do not reach
                         // the caller.
-                        var task = send(ba_str, item.ToBytes());
+                        var task = send(broadcastAddress, item.ToBytes());
                         sendTasks.Add(task);
                     }
                 }
@@ -107,7 +107,7 @@ namespace App.CryptoboxService {
             await client.SendAsync(data, data.Length, new IPEndPoint(IPAddress.Parse(address), sport)).ConfigureAwait(false);
         }
         //只接受以太网和无线网卡
-        private static bool hostOnline<T>(NetworkInterface nic) where T : Packet
+        private static bool isEthernetOrWireless<T>(NetworkInterface nic) where T : Packet
         {
             if (nic.NetworkInterfaceType == NetworkInterfaceType.Ethernet || nic.NetworkInterfaceType == NetworkInterfaceType.Wireless80211)
             {

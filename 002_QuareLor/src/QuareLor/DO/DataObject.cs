@@ -24,7 +24,7 @@ namespace QuareLor.DO
         /// <summary>
         /// Set once in the constructor from the server flag and never changed afterwards.
         /// </summary>
-        internal readonly bool isEnabled;
+        internal readonly bool isServerObject;
 
         [DataMember]
         private int _currentValue;
@@ -43,7 +43,7 @@ namespace QuareLor.DO
             _ram = CBIOS.RAMType.RAM1;
 
             CurrentValue = dataObject;
-            isEnabled = isServerDataObject;
+            isServerObject = isServerDataObject;
         }
 
         /// <summary>
