@@ -32,12 +32,12 @@ namespace App.CryptoboxService
 
         public byte[] EncryptRSA(int keyIndex, CbuScRsaKeyMode mode, byte[] data)
         {
-            return Owner.ExportRsaKey(this, keyIndex, mode, data);
+            return Owner.EncryptRsa(this, keyIndex, mode, data);
         }
 
         public byte[] DecryptRSA(int keyIndex, CbuScRsaKeyMode mode, byte[] data)
         {
-            return Owner.ImportRsaKey(this, keyIndex, mode, data);
+            return Owner.DecryptRsa(this, keyIndex, mode, data);
         }
 
         public void SetKeyAES(int keyIndex, byte[] aesKey, CbuScAesKeyInfo aesKeyInfo)
@@ -57,7 +57,7 @@ namespace App.CryptoboxService
 
         public byte[] CryptAES(int keyIndex, CbuScAesKeyMode mode, byte[] IV, byte[] data)
         {
-            return Owner.ComputeAesKey(this, keyIndex, mode, data, IV);
+            return Owner.CryptAes(this, keyIndex, mode, data, IV);
         }
     }
 }

@@ -146,7 +146,7 @@ namespace App.CryptoboxService
             return OpenCryptobox(-1, appId, handle);
         }
 
-        internal abstract void ResetBox(CryptoboxSession session);
+        internal abstract void CheckBox(CryptoboxSession session);
 
         internal abstract byte[] ReadRam(CryptoboxSession session, QuareLor.CBIOS.RAMType ramType, int offset, int length, byte[] password);
 
@@ -156,9 +156,9 @@ namespace App.CryptoboxService
 
         internal abstract void LogoutBox(CryptoboxSession session);
 
-        internal abstract byte[] ReadBoxInfo(CryptoboxSession session, uint flags);
+        internal abstract byte[] Rand(CryptoboxSession session, uint length);
 
-        internal abstract void LoginWithChallenge(CryptoboxSession session, QuareLor.CBIOS.CryptoboxLoginType loginType, byte[] password, byte[] challenge);
+        internal abstract void SetPassword(CryptoboxSession session, QuareLor.CBIOS.CryptoboxLoginType loginType, byte[] oldPassword, byte[] newPassword);
 
         internal abstract void SetLicenseRule(CryptoboxSession session, QuareLor.CBIOS.AppLicensesRule rule, byte[] password);
 
@@ -172,7 +172,7 @@ namespace App.CryptoboxService
 
         internal abstract void LockBox(CryptoboxSession session);
 
-        internal abstract byte[] ReadBoxKey(CryptoboxSession session, QuareLor.CBIOS.BoxKeyType keyType, byte[] password);
+        internal abstract byte[] Crypt(CryptoboxSession session, QuareLor.CBIOS.BoxKeyType keyType, byte[] data);
 
         internal abstract void WriteBoxKey(CryptoboxSession session, QuareLor.CBIOS.BoxKeyType keyType, QuareLor.CBIOS.IRijndaelCryptKey key, byte[] password);
 
@@ -184,9 +184,9 @@ namespace App.CryptoboxService
 
         internal abstract void SetRsaKeyInfo(CbuScCryptoboxSession session, int keyIndex, QuareLor.CBIOS.CbuScRsaKeyInfo keyInfo);
 
-        internal abstract byte[] ExportRsaKey(CbuScCryptoboxSession session, int keyIndex, QuareLor.CBIOS.CbuScRsaKeyMode mode, byte[] data);
+        internal abstract byte[] EncryptRsa(CbuScCryptoboxSession session, int keyIndex, QuareLor.CBIOS.CbuScRsaKeyMode mode, byte[] data);
 
-        internal abstract byte[] ImportRsaKey(CbuScCryptoboxSession session, int keyIndex, QuareLor.CBIOS.CbuScRsaKeyMode mode, byte[] data);
+        internal abstract byte[] DecryptRsa(CbuScCryptoboxSession session, int keyIndex, QuareLor.CBIOS.CbuScRsaKeyMode mode, byte[] data);
 
         internal abstract void SetAesKey(CbuScCryptoboxSession session, int keyIndex, byte[] key, QuareLor.CBIOS.CbuScAesKeyInfo keyInfo);
 
@@ -194,23 +194,23 @@ namespace App.CryptoboxService
 
         internal abstract QuareLor.CBIOS.CbuScAesKeyInfo GetAesKeyInfo(CbuScCryptoboxSession session, int keyIndex);
 
-        internal abstract byte[] ComputeAesKey(CbuScCryptoboxSession session, int keyIndex, QuareLor.CBIOS.CbuScAesKeyMode mode, byte[] data, byte[] iv);
+        internal abstract byte[] CryptAes(CbuScCryptoboxSession session, int keyIndex, QuareLor.CBIOS.CbuScAesKeyMode mode, byte[] data, byte[] iv);
 
-        internal abstract void ResetBoxState(CryptoboxSession session);
+        internal abstract void NotifyDisconnected(CryptoboxSession session);
 
         internal abstract System.DateTimeOffset GetBoxTime(CryptoboxSession session);
 
-        internal abstract void SetBoxTimers(CryptoboxSession session, int first, int second, int third, int fourth, int fifth);
+        internal abstract void WriteDataObject(CryptoboxSession session, int number, int typeCode, int ram, int offset, int doType);
 
-        internal abstract void SetBoxIndex(CryptoboxSession session, int index);
+        internal abstract void CheckDataObject(CryptoboxSession session, int number);
 
-        internal abstract void WriteBlock(CryptoboxSession session, int offset, int length, byte[] data, int dataOffset, byte[] password);
+        internal abstract void ExecuteOperation(CryptoboxSession session, int number, int operation, byte[] data, int length, byte[] password);
 
         /// <summary>
-        /// count is passed by ref, so the implementation can report how many bytes it actually
-        /// read.
+        /// resultCode is passed by ref: it goes in as the expected size and comes back as the box's
+        /// result code.
         /// </summary>
-        internal abstract byte[] ReadBlockWithCount(CryptoboxSession session, int offset, ref int count, int dataOffset, byte[] buffer);
+        internal abstract byte[] ReadDataObject(CryptoboxSession session, int number, ref int resultCode, int record, byte[] password);
 
         public event System.EventHandler<QuareLor.CBIOS.CryptoboxEventInfo> CryptoboxEvent
         {

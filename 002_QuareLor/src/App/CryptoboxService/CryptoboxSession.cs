@@ -104,7 +104,7 @@ namespace App.CryptoboxService {
                     // throws. The outer catch then turns that failure into the false-style result.
                     if (dispose || wasRunning)
                     {
-                        this.Owner.ResetBoxState(this);
+                        this.Owner.NotifyDisconnected(this);
                     }
                 }
             }
@@ -117,7 +117,7 @@ namespace App.CryptoboxService {
 
         public void CheckBox()
         {
-            this.Owner.ResetBox(this);
+            this.Owner.CheckBox(this);
         }
 
         public byte[] ReadRAM(RAMType ram, int offset, int size)
@@ -202,7 +202,7 @@ namespace App.CryptoboxService {
 
         public void SetPassword(CryptoboxLoginType type, [ReadOnlyArray] byte[] oldPassword, [ReadOnlyArray] byte[] newPassword)
         {
-            this.Owner.LoginWithChallenge(this, type, oldPassword, newPassword);
+            this.Owner.SetPassword(this, type, oldPassword, newPassword);
         }
 
         public void SetPassword(CryptoboxLoginType type, string oldPassword, string newPassword)
@@ -242,7 +242,7 @@ namespace App.CryptoboxService {
 
         public byte[] Rand(uint length)
         {
-            return this.Owner.ReadBoxInfo(this, length);
+            return this.Owner.Rand(this, length);
         }
 
         public void SetSessionKey(IRijndaelCryptKey key)
@@ -262,17 +262,17 @@ namespace App.CryptoboxService {
 
         public byte[] CryptSession([ReadOnlyArray] byte[] data)
         {
-            return this.Owner.ReadBoxKey(this, (BoxKeyType)ResourceData.GetInt(0), data);
+            return this.Owner.Crypt(this, (BoxKeyType)ResourceData.GetInt(0), data);
         }
 
         public byte[] CryptPrivate([ReadOnlyArray] byte[] data)
         {
-            return this.Owner.ReadBoxKey(this, (BoxKeyType)ResourceData.GetInt(1), data);
+            return this.Owner.Crypt(this, (BoxKeyType)ResourceData.GetInt(1), data);
         }
 
         public byte[] CryptFixed([ReadOnlyArray] byte[] data)
         {
-            return this.Owner.ReadBoxKey(this, (BoxKeyType)ResourceData.GetInt(4), data);
+            return this.Owner.Crypt(this, (BoxKeyType)ResourceData.GetInt(4), data);
         }
 
         public byte[] RSAEncryptInternal(RSAKeyType type, [ReadOnlyArray] byte[] data)

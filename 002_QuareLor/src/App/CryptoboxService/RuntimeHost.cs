@@ -265,7 +265,7 @@ namespace App.CryptoboxService
             }
         }
 
-        internal override void ResetBox(CryptoboxSession session)
+        internal override void CheckBox(CryptoboxSession session)
         {
             Get(2, session);
         }
@@ -291,19 +291,19 @@ namespace App.CryptoboxService
         }
 
         /// <summary>
-        /// Rand: the box's random generator gives flags (the length) bytes.
+        /// The box's random generator gives length bytes.
         /// </summary>
-        internal override byte[] ReadBoxInfo(CryptoboxSession session, uint flags)
+        internal override byte[] Rand(CryptoboxSession session, uint length)
         {
-            return Get(13, session, (int)flags);
+            return Get(13, session, (int)length);
         }
 
         /// <summary>
-        /// SetPassword: the box changes the password when password (the old one) is right.
+        /// The box changes the password when oldPassword is right.
         /// </summary>
-        internal override void LoginWithChallenge(CryptoboxSession session, CryptoboxLoginType loginType, byte[] password, byte[] challenge)
+        internal override void SetPassword(CryptoboxSession session, CryptoboxLoginType loginType, byte[] oldPassword, byte[] newPassword)
         {
-            Call(7, session, new[] { (int)loginType }, password, challenge);
+            Call(7, session, new[] { (int)loginType }, oldPassword, newPassword);
         }
 
         internal override void SetLicenseRule(CryptoboxSession session, AppLicensesRule rule, byte[] password)
@@ -347,11 +347,11 @@ namespace App.CryptoboxService
         }
 
         /// <summary>
-        /// Crypt*: the box encrypts data with its session, private or fixed Rijndael key.
+        /// The box encrypts data with its session, private or fixed Rijndael key.
         /// </summary>
-        internal override byte[] ReadBoxKey(CryptoboxSession session, BoxKeyType keyType, byte[] password)
+        internal override byte[] Crypt(CryptoboxSession session, BoxKeyType keyType, byte[] data)
         {
-            return Call(15, session, new[] { (int)keyType }, password).B[0];
+            return Call(15, session, new[] { (int)keyType }, data).B[0];
         }
 
         internal override void WriteBoxKey(CryptoboxSession session, BoxKeyType keyType, IRijndaelCryptKey key, byte[] password)
@@ -383,7 +383,7 @@ namespace App.CryptoboxService
         /// <summary>
         /// EncryptRSA with the slot's key.
         /// </summary>
-        internal override byte[] ExportRsaKey(CbuScCryptoboxSession session, int keyIndex, CbuScRsaKeyMode mode, byte[] data)
+        internal override byte[] EncryptRsa(CbuScCryptoboxSession session, int keyIndex, CbuScRsaKeyMode mode, byte[] data)
         {
             return Call(20, session, new[] { 1, keyIndex, (int)mode }, data).B[0];
         }
@@ -391,7 +391,7 @@ namespace App.CryptoboxService
         /// <summary>
         /// DecryptRSA with the slot's key.
         /// </summary>
-        internal override byte[] ImportRsaKey(CbuScCryptoboxSession session, int keyIndex, CbuScRsaKeyMode mode, byte[] data)
+        internal override byte[] DecryptRsa(CbuScCryptoboxSession session, int keyIndex, CbuScRsaKeyMode mode, byte[] data)
         {
             return Call(20, session, new[] { 0, keyIndex, (int)mode }, data).B[0];
         }
@@ -412,7 +412,7 @@ namespace App.CryptoboxService
             return new CbuScAesKeyInfo { length = r.I[0], access = (CbuScKeyAccess)r.I[1] };
         }
 
-        internal override byte[] ComputeAesKey(CbuScCryptoboxSession session, int keyIndex, CbuScAesKeyMode mode, byte[] data, byte[] iv)
+        internal override byte[] CryptAes(CbuScCryptoboxSession session, int keyIndex, CbuScAesKeyMode mode, byte[] data, byte[] iv)
         {
             return Call(24, session, new[] { keyIndex, (int)mode }, data, iv).B[0];
         }
@@ -420,7 +420,7 @@ namespace App.CryptoboxService
         /// <summary>
         /// The session is closed: the box logs it out and takes back its licences.
         /// </summary>
-        internal override void ResetBoxState(CryptoboxSession session)
+        internal override void NotifyDisconnected(CryptoboxSession session)
         {
             Get(25, session);
             lock (gate)
@@ -435,33 +435,33 @@ namespace App.CryptoboxService
         /// <summary>
         /// Registers a data object that the box keeps: its number (GetSize), type code, RAM, offset and DOType.
         /// </summary>
-        internal override void SetBoxTimers(CryptoboxSession session, int first, int second, int third, int fourth, int fifth)
+        internal override void WriteDataObject(CryptoboxSession session, int number, int typeCode, int ram, int offset, int doType)
         {
-            Get(27, session, first, second, third, fourth, fifth);
+            Get(27, session, number, typeCode, ram, offset, doType);
         }
 
-        internal override void SetBoxIndex(CryptoboxSession session, int index)
+        internal override void CheckDataObject(CryptoboxSession session, int number)
         {
-            Get(28, session, index);
-        }
-
-        /// <summary>
-        /// A data-object operation: offset is the object's number, length the operation, dataOffset the data
-        /// length; password is the password (or, for a signed operation, the payload carries the signature).
-        /// </summary>
-        internal override void WriteBlock(CryptoboxSession session, int offset, int length, byte[] data, int dataOffset, byte[] password)
-        {
-            Call(29, session, new[] { offset, length, dataOffset }, data, password);
+            Get(28, session, number);
         }
 
         /// <summary>
-        /// Reads record dataOffset of data object number offset; count goes in as the expected size and
-        /// comes back as the box's result code, with null data on failure.
+        /// Applies operation to data object number, with length bytes of data; password is the
+        /// password (or, for a signed operation, the payload carries the signature).
         /// </summary>
-        internal override byte[] ReadBlockWithCount(CryptoboxSession session, int offset, ref int count, int dataOffset, byte[] buffer)
+        internal override void ExecuteOperation(CryptoboxSession session, int number, int operation, byte[] data, int length, byte[] password)
         {
-            var r = Call(30, session, new[] { offset, count, dataOffset }, buffer);
-            count = r.I[0];
+            Call(29, session, new[] { number, operation, length }, data, password);
+        }
+
+        /// <summary>
+        /// Reads the given record of data object number; resultCode goes in as the expected size and comes
+        /// back as the box's result code, with null data on failure.
+        /// </summary>
+        internal override byte[] ReadDataObject(CryptoboxSession session, int number, ref int resultCode, int record, byte[] password)
+        {
+            var r = Call(30, session, new[] { number, resultCode, record }, password);
+            resultCode = r.I[0];
             return r.B.FirstOrDefault();
         }
 

@@ -24,7 +24,7 @@ namespace QuareLor.DO
         protected override void ValidateWrite(int internalType)
         {
             RequireBoxHandle();
-            BoxHandle.Handle.Owner.SetBoxTimers(BoxHandle.Handle, GetSize(), internalType, (int) Ram, Offset, (int) Type);
+            BoxHandle.Handle.Owner.WriteDataObject(BoxHandle.Handle, GetSize(), internalType, (int) Ram, Offset, (int) Type);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace QuareLor.DO
             bool success = true;
             try
             {
-                BoxHandle.Handle.Owner.SetBoxIndex(BoxHandle.Handle, GetSize());
+                BoxHandle.Handle.Owner.CheckDataObject(BoxHandle.Handle, GetSize());
             }
             catch (TimeoutException)
             {
@@ -51,7 +51,7 @@ namespace QuareLor.DO
             RequireBoxHandle();
             // The size sent with each call comes from GetSize, so it follows any override in a
             // subclass.
-            BoxHandle.Handle.Owner.WriteBlock(BoxHandle.Handle, GetSize(), (int) operationType, data, length, signature);
+            BoxHandle.Handle.Owner.ExecuteOperation(BoxHandle.Handle, GetSize(), (int) operationType, data, length, signature);
         }
 
         protected override void ApplyOperation(DOOperationType operationType, byte[] data)
@@ -78,7 +78,7 @@ namespace QuareLor.DO
             RequireBoxHandle();
             // resultCode goes in as the expected size and comes back as the key's result. A null
             // result throws with that code.
-            byte[] result = BoxHandle.Handle.Owner.ReadBlockWithCount(BoxHandle.Handle, GetSize(), ref resultCode, op, password);
+            byte[] result = BoxHandle.Handle.Owner.ReadDataObject(BoxHandle.Handle, GetSize(), ref resultCode, op, password);
 
             if (result == null)
             {
