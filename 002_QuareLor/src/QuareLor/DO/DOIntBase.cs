@@ -34,7 +34,7 @@ namespace QuareLor.DO
 
         public void Set(int value, string password)
         {
-            Set(value, CryptoboxSession.PasswordToKey(password));
+            Set(value, InstanceHolder070.ckr(password));
         }
 
         public virtual int Get(byte[] password)
@@ -45,7 +45,7 @@ namespace QuareLor.DO
 
         public int Get(string password)
         {
-            return Get(CryptoboxSession.PasswordToKey(password));
+            return Get(InstanceHolder070.ckr(password));
         }
 
         public void Inc(int value)
@@ -60,7 +60,7 @@ namespace QuareLor.DO
 
         public void Inc(int value, string password)
         {
-            Inc(value, CryptoboxSession.PasswordToKey(password));
+            Inc(value, InstanceHolder070.ckr(password));
         }
 
         public void Dec(int value)
@@ -75,7 +75,7 @@ namespace QuareLor.DO
 
         public void Dec(int value, string password)
         {
-            Dec(value, CryptoboxSession.PasswordToKey(password));
+            Dec(value, InstanceHolder070.ckr(password));
         }
 
         protected override void ApplyOperationWithTime(DOOperationType operationType, byte[] data, byte[] password, Lazy<DateTimeOffset> serverTime)
