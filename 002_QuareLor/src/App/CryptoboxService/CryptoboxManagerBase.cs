@@ -121,9 +121,8 @@ namespace App.CryptoboxService
         /// </summary>
         protected QuareLor.CBIOS.ICryptobox OpenCryptobox(int boxId, int appId, object handle)
         {
-            QuareLor.CBIOS.BoxType boxType = default(QuareLor.CBIOS.BoxType);
             BoxInfo info = new BoxInfo(this, handle);
-            boxType = info.BoxType;
+            QuareLor.CBIOS.BoxType boxType = info.BoxType;
             switch (boxType)
             {
                 case QuareLor.CBIOS.BoxType.CbuSc:

@@ -102,8 +102,7 @@ namespace App.CryptoboxService
         private string GetServerPath(string serviceName)
         {
             string keyPath = string.Concat(StringLookup.GetString(19066), serviceName);
-            RegistryKey root = Registry.LocalMachine;
-            RegistryKey found = root.OpenSubKey(keyPath);
+            RegistryKey found = Registry.LocalMachine.OpenSubKey(keyPath);
             string imagePath = found.GetValue(StringLookup.GetString(19103)).ToString();
             found.Close();
             // A quoted image path (the form that may carry arguments after it) is read up to its

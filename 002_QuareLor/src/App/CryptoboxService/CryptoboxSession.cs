@@ -320,8 +320,7 @@ namespace App.CryptoboxService {
                     // The delay and the wait share the session token, so cancelling ends the sleep
                     // at once through OperationCanceledException.
                     System.Threading.Tasks.Task.Delay(interval, this.cts.Token).Wait(this.cts.Token);
-                    CancellationToken cancellationToken = this.cts.Token;
-                    cancellationToken.ThrowIfCancellationRequested();
+                    this.cts.Token.ThrowIfCancellationRequested();
                     // An inactive host falls through to the break and ends the watcher for good.
                     // It does not wait for the host to become active again.
                     if (host.IsRunning)
