@@ -6,14 +6,13 @@ using System.Collections.Generic;
 using QuareLor;
 using QuareLor.Network;
 
-using sn = QuareLor.Network;
 namespace App.CryptoboxService
 {
     /// <summary>
     /// This class broadcasts a discovery request on the network and reports each
     /// SmartOS server that answers through the <see cref="ServerFound"/> event.
     /// </summary>
-    class ServerScanner : sn.IBellatraNetworkScaner, IDisposable
+    class ServerScanner : IBellatraNetworkScaner, IDisposable
     {
         #region Constructor - Destructor
         internal ServerScanner()
@@ -27,7 +26,7 @@ namespace App.CryptoboxService
         #endregion Constructor - Destructor
 
         #region event
-        public event EventHandler<sn.ServerInfo> ServerFound;
+        public event EventHandler<ServerInfo> ServerFound;
         #endregion event
 
         #region field
@@ -109,11 +108,11 @@ namespace App.CryptoboxService
             {
                 // The port reported is taken from the response flags and the box count from the
                 // response length.
-                this.OnServerFound(new sn.ServerInfo(((LabelPair)receipt.Host).Name, (int)receipt.Result.Flags, receipt.Result.Length));
+                this.OnServerFound(new ServerInfo(((LabelPair)receipt.Host).Name, (int)receipt.Result.Flags, receipt.Result.Length));
             }
         }
 
-        private void OnServerFound(sn.ServerInfo s)
+        private void OnServerFound(ServerInfo s)
         {
             // The handler is copied to a local so an unsubscribe between the null check and the
             // call cannot cause a NullReferenceException.
